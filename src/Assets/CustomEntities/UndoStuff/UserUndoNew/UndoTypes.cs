@@ -1,0 +1,17 @@
+using UnityEngine;
+
+
+namespace UserUndo
+{
+    public enum UndoTypes
+    {
+        MoveSingle,
+        MoveGroup,
+        Create,
+        Delete,
+        Select,
+        Deselect,
+        MarqueeSelect,
+        ClearAll
+    }
+}

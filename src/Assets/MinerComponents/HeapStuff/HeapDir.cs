@@ -1,0 +1,8 @@
+namespace HeapStuff
+{
+    public enum HeapDir
+    {
+        Max,
+        Min
+    }
+}

@@ -1,0 +1,8 @@
+namespace NodeGraph
+{
+    public enum MouseInteractionType
+    {
+        Parent,
+        Child
+    }
+}

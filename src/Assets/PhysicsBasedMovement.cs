@@ -1,0 +1,31 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Rigidbody))]
+[RequireComponent(typeof(AgentIdComponent))]
+public class PhysicsBasedMovement : MonoBehaviour
+{
+    Rigidbody rb;
+
+    private Transform[] rotors;
+
+    private int id = -1;
+    public int ID => id;
+
+    void OnValidate()
+    {
+        if (rotors == null)
+            Debug.LogError("Rotors points must be assigned");
+    }
+
+    void Start()
+    {
+        rb = GetComponent<Rigidbody>();
+    }
+
+    void FixedUpdate()
+    {
+        foreach (var rotorPlace in rotors)
+        {
+        }
+    }
+}

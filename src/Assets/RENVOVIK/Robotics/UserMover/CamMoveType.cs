@@ -1,0 +1,6 @@
+public enum CamMoveType
+{
+    Transform,
+    Orthogonal,
+    MouseOnly
+}

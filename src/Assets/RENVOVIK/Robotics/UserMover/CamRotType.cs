@@ -1,0 +1,7 @@
+public enum CamRotType
+{
+    FirstPerson,
+    FreeRot,
+    MouseOnly,
+    Roll
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+namespace NodeGraph {
+    public class ParentSelectorInteractions : NodeSelector
+    {
+        protected override void Awake()
+        {
+            base.Awake();        
+
+            bezierNormal = Vector2.up;
+            iType = MouseInteractionType.Parent;
+        }
+    }    
+}

@@ -1,0 +1,68 @@
+using FlexibleNativeTypes;
+using Unity.Collections;
+using Unity.Jobs;
+using UnityEngine;
+using UnityEngine.Jobs;
+
+namespace JobMovement
+{
+    struct DataUpdateJob : IJobParallelFor
+    {
+        public NativeList<Vector3> velData, accData, posData;
+        public NativeList<Quaternion> rotData;
+
+
+        public float deltaTime, maxSpeed, accSpeed;
+        //Makes the first parameter be found using the jobs index
+        public void Execute(int i)
+        {
+            Vector3 vel = velData[i], acc = accData[i], pos = posData[i];
+            if (acc == Vector3.zero)
+            {
+                vel *= .8f;
+                pos += vel * deltaTime;
+            }
+            else
+            {
+                float drag = .5f * Vector3.Dot(vel, vel) * MovementManager.DRAG_COEF;
+                var dragForce = -vel.normalized * drag;
+                vel += dragForce;
+
+                acc = Vector3.ClampMagnitude(acc, accSpeed);
+                vel += acc;
+                vel = Vector3.ClampMagnitude(vel, maxSpeed);
+                pos += vel * deltaTime;
+
+
+                acc = Vector3.zero;
+            }
+
+            velData[i] = vel;
+            accData[i] = acc;
+            posData[i] = pos;
+            
+            
+            var by = vel.normalized;
+            by.y = -.25f;
+            var sqrDist = by.sqrMagnitude;
+            if (sqrDist < .75f)
+                by = Vector3.forward;
+
+
+            rotData[i] = Quaternion.LookRotation(by);
+        }
+    }
+
+    struct PositionUpdateJob : IJobParallelForTransform
+    {
+        public NativeList<Vector3> posData;
+        public NativeList<Quaternion> rotData;
+
+        public void Execute(int i, TransformAccess transform)
+        {
+            var rot = transform.rotation;
+            transform.rotation = Quaternion.Slerp(rot, rotData[i], .1f);
+            transform.position = posData[i];
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BoundingVolume : MonoBehaviour
+{
+    public string tag = "Not specified";
+
+}

@@ -1,0 +1,30 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Autonomy
+{
+    public class ExploreTask : IAutoTask
+    { 
+        public bool IsComplete { get; private set; }
+
+        private TaskPather jps;
+
+        public void Complete()
+        {
+            while (!IsComplete)
+            {
+                
+            }
+        }
+
+        public IEnumerator RunTask(int AgentID)
+        {
+            IsComplete = false;
+            
+            yield return null;
+
+            IsComplete = true;
+            yield break;
+        }
+    }
+}

@@ -55,7 +55,7 @@ public class ConfigButtonController : MonoBehaviour
     public string ExtractConfigName(string name)
     {
         string cleanName = "";
-        int startOfConfigName = name.LastIndexOf('\\');
+        int startOfConfigName = name.LastIndexOf(Path.DirectorySeparatorChar);
         int endofFileName = name.IndexOf(".json");
 
         int lengthOfFileName = endofFileName - 1 - startOfConfigName;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Reflection;
+using Object = System.Object;
 
 
 //This Class allows code replication up the inheritace chain (all methods up the chain will be called)
@@ -30,7 +31,7 @@ namespace CascadeInheritance
                 CallAllVersions(m.BaseType, baseType, o, func);
                 // do the actual work per function
                 BindingFlags mFlags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly;
-                Object castedObject = Convert.ChangeType(o, m);
+                Object castedObject = o;
 
                 // find the function in metadata and get information
                 MethodInfo methodInfo = m.GetMethod(func, mFlags);
@@ -38,7 +39,7 @@ namespace CascadeInheritance
                 // call the function
                 if (methodInfo != null)
                 {
-                    methodInfo.Invoke(castedObject, null);
+                    ((Action)Activator.CreateInstance(typeof(Action), castedObject, methodInfo.MethodHandle.GetFunctionPointer()))();
                 }
 
             }

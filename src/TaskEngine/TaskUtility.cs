@@ -109,8 +109,11 @@ public static class TaskUtility
         while (midCallActions.Count > 0)
         {
             var v = midCallActions.Dequeue();
-            activeAgents.Remove(v.id);
-            idleAgents.Enqueue(v.id);
+            if (Agents[v.id].CurrentTask == v.task)
+            {
+                activeAgents.Remove(v.id);
+                idleAgents.Enqueue(v.id);
+            }
             activeTasks.Remove(v.task);
 
             if (!(v.task is ExploreTask)) break;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.NodeGraph.Scripts.NodeStructs;
+using static Assets.Scripts.NodeGraph.Scripts.NodeStructs;
 using NodeGraph;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using Assets.Scripts.NodeGraph.Scripts.NodeStructs;
+using static Assets.Scripts.NodeGraph.Scripts.NodeStructs;
 using System;
 using System.Linq;
 using UnityEngine.UI;

@@ -217,6 +217,13 @@ public class ListNodeFunctions : MonoBehaviour, IPointerEnterHandler, IPointerEx
 		}
 		
 	}
+	//expands this node the way its arrow button does, when it is collapsed
+	public void SelectNode()
+	{
+		if (!childrenPanel.activeSelf)
+			arrowButton.GetComponent<Button>().onClick.Invoke();
+	}
+
 	public void ToggleNodePanel(bool status)
 	{
 		//activate or disable the node creation panel

@@ -5,7 +5,7 @@ using Unity.Collections;
 
 public static class NeighborUtility
 {
-    [DllImport("UnityOctreeCPP", EntryPoint = "LineCast")]
+    [DllImport("libOctreeCPP", EntryPoint = "LineCast")]
     public static extern unsafe bool LineCast(Vector3 a, Vector3 b, void* octreePtr);
 
     private static bool disposed;

@@ -1,4 +1,4 @@
-using Assets.Scripts.NodeGraph.Scripts.NodeStructs;
+using static Assets.Scripts.NodeGraph.Scripts.NodeStructs;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

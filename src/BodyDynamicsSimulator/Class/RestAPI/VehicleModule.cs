@@ -158,7 +158,7 @@ namespace VehicleAPI
 							range = parameters.range,
 							callback = callback
 						});
-						while (running) ;
+						while (System.Threading.Volatile.Read(ref running)) ;
 					});
 					await thread;
 					data = l.ToArray();
@@ -185,7 +185,7 @@ namespace VehicleAPI
 				
 				var thread = Task.Run(()=> {
 					camMan.perIDCommands.Enqueue( new CamPerIDArgs(toEnd, parameters.index, parameters.height, parameters.width));
-					while (running) ;
+					while (System.Threading.Volatile.Read(ref running)) ;
 					return camMan.bytes;
 				});
 				byte[] bytes = await thread;
@@ -205,7 +205,7 @@ namespace VehicleAPI
 				var thread = Task.Run(() =>
 				{
 					camMan.command.Enqueue(toEnd);
-					while (running) ;
+					while (System.Threading.Volatile.Read(ref running)) ;
 
 					return camMan.bytes;
 				});

@@ -230,7 +230,7 @@ namespace NodeGraph
             NodeSelector parent;
             NodeSelector child;
 
-            if (linkStart.m == MouseInteractionType.@out)
+            if (linkStart.m == MouseInteractionType.Child)
             {
                 parent = linkStart.g;
                 child = linkEnd.g;

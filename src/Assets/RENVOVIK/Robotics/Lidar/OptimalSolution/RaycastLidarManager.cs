@@ -91,21 +91,22 @@ public class RaycastLidarManager : MonoBehaviour, IBaseManager
         public int range;
         public void Execute(int index)
         {
-            float pct = Mathf.InverseLerp(0.0f, 360.0f, index);
-            float o = hitDist.Capacity * pct;
+            float pct = Mathf.InverseLerp(0.0f, outputHits.Capacity, index);
+            float o = range * pct;
             int min = (int)o;
             pct = Mathf.Repeat(o, 1.0f);
 
             min += offset;
             float inter;
-            if (index + 1 < hitDist.Capacity)
+            if (min + 1 < offset + range)
             {
                 inter = Mathf.Lerp(hitDist[min], hitDist[min + 1], pct);
             }
             else
             {
-                inter = hitDist[hitDist.Capacity - 1];
+                inter = hitDist[offset + range - 1];
             }
+            outputHits[index] = inter;
         }
     }
 
@@ -204,7 +205,8 @@ public class RaycastLidarManager : MonoBehaviour, IBaseManager
         {
             hitDist = hitDists,
             outputHits = buffer,
-            offset = args.index,
+            offset = args.index * raysPerCaster,
+            range = raysPerCaster,
         };
 
         JobHandle handle = job.Schedule(args.size, 32);

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using NodeGraph;
 using UserUndo;
-using Assets.Scripts.NodeGraph.Scripts.NodeStructs;
+using static Assets.Scripts.NodeGraph.Scripts.NodeStructs;
 
 public class UndoController : MonoBehaviour
 {

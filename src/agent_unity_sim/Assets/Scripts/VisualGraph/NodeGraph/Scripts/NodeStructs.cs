@@ -26,20 +26,24 @@ namespace Assets.Scripts.NodeGraph.Scripts
 			public List<Event> Event;
 		}
 		[Serializable]
-		public struct LinkConfiguration{
+		public struct LinkConfiguration : UserUndo.UndoDelete{
 			public string linkName;
 			public string connectionStart;
 			public string connectionEnd;
+			public UserUndo.FieldType fieldType => UserUndo.FieldType.Link;
+			public object data => this;
 		}
 		public struct Links{
 			public List<LinkConfiguration> LinkConfiguration;
 		}
 		[Serializable]
-		public struct NodeConfiguration{
+		public struct NodeConfiguration : UserUndo.UndoDelete{
 			public string nodeName;
 			public string nodeTag;
 			public string nodePosition;
 			public string nodeGameObjectName;
+			public UserUndo.FieldType fieldType => UserUndo.FieldType.Node;
+			public object data => this;
 		}
 		public struct Nodes{
 			public List<NodeConfiguration> NodeConfiguration;

@@ -1,0 +1,6 @@
+namespace SpatialPartitioning
+{
+    public struct OctreePointF
+    {
+    }
+}

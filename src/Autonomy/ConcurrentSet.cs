@@ -1,0 +1,6 @@
+namespace ConcurrentCollections
+{
+    public class ConcurrentSet<T>
+    {
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using RoboticsPlayer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Robotics.Tests
+{
+    // the player in-process: a fresh engine on a scene, with a data folder of its own
+    static class Play
+    {
+        static readonly string Assets = FindAssets();
+        static readonly HttpClient http = new HttpClient { BaseAddress = new Uri("http://localhost:1234") };
+
+        static string FindAssets()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, "src", "Assets", "JSON", "Nodes.json")))
+                    return Path.Combine(dir.FullName, "src", "Assets");
+            throw new DirectoryNotFoundException("src/Assets");
+        }
+
+        public static Player Scene(string scene, int frames = 2)
+        {
+            string data = Directory.CreateTempSubdirectory("robotics").FullName;
+            Directory.CreateDirectory(Path.Combine(data, "JSON"));
+            File.Copy(Path.Combine(Assets, "JSON", "Nodes.json"), Path.Combine(data, "JSON", "Nodes.json"));
+            var player = new Player(data);
+            player.Load(scene);
+            player.Step(frames);
+            return player;
+        }
+
+        public static Player Simulation(int agents, int frames = 2)
+        {
+            AgentSpawn.spawnCount = agents;
+            return Scene("BlankToLoad", frames);
+        }
+
+        public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
+
+        // what the code logs while the action runs
+        public static string Log(Action action)
+        {
+            var saved = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { action(); }
+            finally { Console.SetOut(saved); }
+            return log.ToString();
+        }
+
+        // an HTTP request to the simulation's API, with frames running until it is answered
+        public static (int status, string body) Request(Player player, HttpMethod method, string path, string json = null)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json);
+            Task<HttpResponseMessage> sent = http.SendAsync(request);
+            for (int i = 0; i < 500 && !sent.IsCompleted; i++)
+            {
+                player.Step();
+                Task.Delay(1).Wait();
+            }
+            var response = sent.Result;
+            return ((int)response.StatusCode, response.Content.ReadAsStringAsync().Result);
+        }
+
+        public static (int status, string body) Get(Player player, string path) => Request(player, HttpMethod.Get, path);
+        public static (int status, string body) Post(Player player, string path, string json) => Request(player, HttpMethod.Post, path, json);
+
+        public static bool Near(Vector3 a, Vector3 b, float distance) => Vector3.Distance(a, b) <= distance;
+    }
+}

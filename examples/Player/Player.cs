@@ -87,11 +87,12 @@ namespace RoboticsPlayer
 
         static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
-        // an active object by name, or by path from one: "Node-Sequence-3/ChildSelector"
+        // an active object by name, or by path from one: "Node-Sequence-3/ChildSelector"; else a button by its label
         static GameObject Find(string path)
         {
             string[] names = path.Split('/');
-            var go = GameObject.Find(names[0]);
+            var go = GameObject.Find(names[0])
+                ?? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>()?.text == names[0])?.gameObject;
             foreach (var name in names.Skip(1)) go = go?.transform.Find(name)?.gameObject;
             return go ?? throw new ArgumentException("no active object " + path);
         }

@@ -126,6 +126,8 @@ namespace RoboticsPlayer
                 c.mouseDistanceScale = 10;
                 c.sensitivity = new Vector2(0.05f, 0.05f);
                 c.trackballMod = 1;
+                c.rotType = CamRotType.MouseOnly;
+                c.moveType = CamMoveType.Transform;
             });
 
             // prefabs

@@ -106,10 +106,13 @@ public static class TaskUtility
     }
     static void MidCallCleanup()
     {
+        // the last queued task goes to the first idle agent: the freed agents' tasks are queued in reverse
+        var freed = new Stack<BaseTask>();
         while (midCallActions.Count > 0)
         {
             var v = midCallActions.Dequeue();
-            if (Agents[v.id].CurrentTask == v.task)
+            bool free = Agents[v.id].CurrentTask == v.task;
+            if (free)
             {
                 activeAgents.Remove(v.id);
                 idleAgents.Enqueue(v.id);
@@ -118,8 +121,10 @@ public static class TaskUtility
 
             if (!(v.task is ExploreTask)) break;
 
-            taskQueue.Add(new ExploreTask(80, v.task.AttachedGO));
+            var next = new ExploreTask(80, v.task.AttachedGO);
+            if (free) freed.Push(next); else taskQueue.Add(next);
         }
+        while (freed.Count > 0) taskQueue.Add(freed.Pop());
 
         return;
     }

@@ -43,10 +43,10 @@ namespace Robotics.Tests
             player.Run("key P");
             player.Run("keyup P");
             player.Run("click btnCameraSettings");
-            player.Run("choose ddCameraRotation 2");
+            player.Run("choose ddCameraRotation 3");
             player.Run("choose ddCameraMovement 1");
             var controls = rig.GetComponent<FPSControls>().controlSettings;
-            Assert.Equal(CamRotType.MouseOnly, controls.rotType);
+            Assert.Equal(CamRotType.Roll, controls.rotType);
             Assert.Equal(CamMoveType.Orthogonal, controls.moveType);
 
             var side = GameObject.Find("pnlSideMenu").transform;

@@ -42,6 +42,23 @@ namespace Robotics.Tests
             return Scene("BlankToLoad", frames);
         }
 
+        // a simulation whose agents are held still at the given positions
+        public static Player Frozen(params Vector3[] positions)
+        {
+            var player = Simulation(positions.Length);
+            TaskUtility.Init();
+            for (int i = 0; i < positions.Length; i++)
+            {
+                JobMovement.MovementUtility.SetPos(i, positions[i]);
+                JobMovement.MovementUtility.SetVel(i, Vector3.zero);
+                JobMovement.MovementUtility.SetAcc(i, Vector3.zero);
+            }
+            player.Step(2);
+            return player;
+        }
+
+        public static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
         public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
         // what the code logs while the action runs

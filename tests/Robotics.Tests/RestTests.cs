@@ -1,0 +1,130 @@
+using System.Linq;
+using System.Text.Json;
+using JobMovement;
+using RoboticsPlayer;
+using UnityEngine;
+using Xunit;
+using static Robotics.Tests.Play;
+
+namespace Robotics.Tests
+{
+    // S4 REST reads, S5 REST commands, S6 lidar, S7 cameras, S8 neighbours: one test per route family
+    public class RestTests
+    {
+        static JsonElement Json(string body) => JsonDocument.Parse(body).RootElement;
+
+        [Fact]
+        public void IndexPageAndObstacleBounds()
+        {
+            var player = Frozen(Vector3.zero);
+            Assert.Contains("Api Server Running", Get(player, "/").body);
+            var bounds = Json(Get(player, "/Obstacles/Bounds").body);
+            Assert.Equal(3, bounds.GetArrayLength());
+            Assert.Equal(4, bounds[0].GetProperty("center").GetProperty("y").GetSingle());
+            Assert.Equal(6, bounds[0].GetProperty("extents").GetProperty("x").GetSingle());
+        }
+
+        [Fact]
+        public void PositionsInWorldCoordinates()
+        {
+            var player = Frozen(new Vector3(1, 2, 3), new Vector3(4, 5, 6), new Vector3(7, 8, 9));
+            var one = Json(Get(player, "/Vehicle/Position/XYZ/index=1").body);
+            Assert.Equal(1, one.GetProperty("id").GetInt32());
+            Assert.Equal(5, one.GetProperty("y").GetSingle());
+            var range = Json(Get(player, "/Vehicle/Position/XYZ/startIndex=1&endIndex=2").body);
+            Assert.Equal(new[] { 4f, 7f }, range.EnumerateArray().Select(p => p.GetProperty("x").GetSingle()));
+            Assert.Equal(3, Json(Get(player, "/Vehicle/Position/XYZ/All").body).GetArrayLength());
+            Assert.Equal(3, Json(Get(player, "/Vehicle/Position/Length").body).GetProperty("length").GetInt32());
+
+            Assert.Equal((422, "\"Index out of range\""), Get(player, "/Vehicle/Position/XYZ/index=3"));
+            Assert.Equal(422, Get(player, "/Vehicle/Position/XYZ/startIndex=2&endIndex=1").status);
+            Assert.Equal(404, Get(player, "/Vehicle/Position/XYZ/index=one").status);
+            Assert.Equal(404, Get(player, "/Vehicle/Speed").status);
+        }
+
+        [Fact]
+        public void PositionsInLatitudeLongitudeAltitude()
+        {
+            GPSUtility.Init(new GPSUtility.LatLongAltData(40, -86, 180));
+            var player = Frozen(new Vector3(10, 2, -20), new Vector3(0, 5, 0));
+            var expected = GPSUtility.XYZToLatLongAlt(new Vector3(10, 2, -20), GPSUtility.Origin);
+            var data = Json(Get(player, "/Vehicle/Position/LLA/index=0").body).GetProperty("data");
+            Assert.Equal(expected.lat, data.GetProperty("lat").GetSingle());
+            Assert.Equal(expected.lon, data.GetProperty("lon").GetSingle());
+            Assert.Equal(182, data.GetProperty("alt").GetSingle());
+            Assert.Equal(2, Json(Get(player, "/Vehicle/Position/LLA/startIndex=0&endIndex=1").body).GetArrayLength());
+            Assert.Equal(2, Json(Get(player, "/Vehicle/Position/LLA/All").body).GetArrayLength());
+        }
+
+        [Fact]
+        public void Rotations()
+        {
+            var player = Frozen(Vector3.zero, Vector3.one);
+            var one = Json(Get(player, "/Vehicle/Rotation/index=1").body);
+            Assert.Equal(1, one.GetProperty("w").GetSingle(), 3);
+            Assert.Equal(2, Json(Get(player, "/Vehicle/Rotation/startIndex=0&endIndex=1").body).GetArrayLength());
+            Assert.Equal(2, Json(Get(player, "/Vehicle/Rotation/All").body).GetArrayLength());
+            Assert.Equal(2, Json(Get(player, "/Vehicle/Rotation/Length").body).GetProperty("length").GetInt32());
+            Assert.Equal(422, Get(player, "/Vehicle/Rotation/index=2").status);
+        }
+
+        [Fact]
+        public void NeighboursSeeEachOtherUnlessAnObstacleIsBetween()
+        {
+            var player = Frozen(new Vector3(0, 4, -5), new Vector3(0, 4, 5), new Vector3(5, 4, -5));
+            var all = Json(Get(player, "/Vehicle/Neighbors/All").body);
+            bool Sees(int a, int b) => all[a].GetProperty("bits")[b].GetBoolean();
+            Assert.False(Sees(0, 1));
+            Assert.True(Sees(0, 2));
+            Assert.False(Sees(2, 1));
+            var one = Json(Get(player, "/Vehicle/Neighbors/index=1").body).GetProperty("bits");
+            Assert.Equal(new[] { false, true, false }, one.EnumerateArray().Select(b => b.GetBoolean()));
+        }
+
+        [Fact]
+        public void LidarGivesTheVehiclesDistancesAtTheRequestedCount()
+        {
+            var player = Frozen(new Vector3(30, 4, -30), new Vector3(0, 4, -5));
+            var (status, body) = Get(player, "/Vehicle/Lidar/id=1&rays=36&range=50");
+            Assert.Equal(200, status);
+            var distances = Json(body).EnumerateArray().Select(d => d.ValueKind == JsonValueKind.Number ? d.GetSingle() : float.NaN).ToArray();
+            Assert.Equal(36, distances.Length);
+            // ray 9 points along +z, at the wall 4 m away
+            Assert.Equal(4, distances[9], 3);
+            Assert.Equal(18, Json(Get(player, "/Vehicle/Lidar/id=1&rays=18&range=50").body).GetArrayLength());
+        }
+
+        [Fact]
+        public void CamerasAnswerWithJpegImages()
+        {
+            var player = Frozen(Vector3.zero, Vector3.one);
+            var http = new System.Net.Http.HttpClient { BaseAddress = new System.Uri("http://localhost:1234") };
+            foreach (var path in new[] { "/Vehicle/Camera", "/Vehicle/Camera/id=1&width=64&height=48" })
+            {
+                var image = http.GetByteArrayAsync(path);
+                while (!image.IsCompleted) player.Step();
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.Result.Take(2));
+            }
+        }
+
+        [Fact]
+        public void PostedPositionsBecomeMoveTasks()
+        {
+            GPSUtility.Init(new GPSUtility.LatLongAltData(40, -86, 180));
+            var player = Frozen(Vector3.zero, Vector3.one);
+            var multi = Post(player, "/Vehicle/Position/XYZ/Multi", "{\"positions\":[{\"Id\":0,\"X\":1,\"Y\":2,\"Z\":3},{\"Id\":1,\"X\":4,\"Y\":5,\"Z\":6}]}");
+            Assert.Equal((202, "\"Success\""), multi);
+            player.Step();
+            Assert.IsType<MoveToLocationTask>(TaskUtility.GetAgent(0).CurrentTask);
+            Assert.IsType<MoveToLocationTask>(TaskUtility.GetAgent(1).CurrentTask);
+
+            var lla = new GPSUtility.LatLongAltData(40.0001f, -86.0001f, 190);
+            var single = Json(Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":1,\"Data\":{\"lat\":40.0001,\"lon\":-86.0001,\"alt\":190}}").body);
+            Assert.Equal(GPSUtility.LatLongAltToXYZ(lla, GPSUtility.Origin).x, single.GetProperty("x").GetSingle());
+            Assert.Equal(10, single.GetProperty("y").GetSingle());
+            Assert.Equal(202, Post(player, "/Vehicle/Position/LLA/Multi", "{\"positions\":[{\"Id\":0,\"Data\":{\"lat\":40,\"lon\":-86,\"alt\":185}}]}").status);
+            Assert.Equal(500, Post(player, "/Vehicle/Position/XYZ/Single", "{\"Id\":").status);
+            Assert.Equal(422, Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":5,\"Data\":{\"lat\":40,\"lon\":-86,\"alt\":185}}").status);
+        }
+    }
+}

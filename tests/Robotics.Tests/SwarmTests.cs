@@ -1,0 +1,50 @@
+using System.Linq;
+using System.Reflection;
+using JobMovement;
+using UnityEngine;
+using Xunit;
+using static Robotics.Tests.Play;
+
+namespace Robotics.Tests
+{
+    // S2 swarm tick, S9 collision steering
+    public class SwarmTests
+    {
+        [Fact]
+        public void ManagersRunInPriorityOrderAndMotionIntegratesUnderTheSpeedLimit()
+        {
+            var player = Simulation(3);
+            var managers = (IBaseManager[])typeof(ManagerManager).GetField("managers", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(Object.FindObjectOfType<ManagerManager>());
+            Assert.Equal(managers.OrderBy(m => m.Priority), managers);
+            Assert.IsType<MovementManager>(managers[0]);
+
+            var agent = Object.FindObjectsOfType<PathMovement>().Single(p => p.movementID == 1);
+            float height = MovementUtility.GetPos(1).y;
+            for (int i = 0; i < 30; i++)
+            {
+                MovementUtility.SetAcc(1, Vector3.up * 5);
+                player.Step();
+            }
+            Assert.True(MovementUtility.GetPos(1).y > height + 2);
+            Assert.True(MovementUtility.GetVel(1).magnitude <= 8.001f);
+            Assert.Equal(MovementUtility.GetPos(1), agent.transform.position);
+        }
+
+        [Fact]
+        public void AnAgentHeadingIntoAWallIsTurnedAway()
+        {
+            var player = Simulation(1);
+            var agent = Object.FindObjectOfType<SteeringComponent>().transform;
+            var pos = new Vector3(0, 4, -3);
+            agent.position = pos;
+            MovementUtility.SetPos(0, pos);
+            MovementUtility.SetVel(0, new Vector3(0, 0, 5));
+            MovementUtility.SetIsMoving(0, true);
+            MovementUtility.SetAcc(0, new Vector3(0, 0, 2));
+            player.Step();
+            // without steering the velocity would come to 4.25 + 2 along z
+            Assert.InRange(MovementUtility.GetVel(0).z, 5.2f, 5.3f);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using PointCloud;
+using UnityEngine;
+using Xunit;
+using static Robotics.Tests.Play;
+
+namespace Robotics.Tests
+{
+    // S13 sensors through the stand-in renderer
+    public class SensorTests
+    {
+        [Fact]
+        public void TheLidarRigCapturesAndTheSensorBusReportsAtTheSensorsRate()
+        {
+            string log = Log(() => Simulation(1).Step(100));
+            var capture = Object.FindObjectOfType<CaptureLidar>();
+            Assert.Equal(4, capture.cams.Length);
+            Assert.All(capture.rts, rt => Assert.Equal(495, rt.width));
+            Assert.Same(capture.rts[2], capture.cams[2].targetTexture);
+            Assert.Equal(1, capture.cams[1].transform.forward.x, 3);
+
+            // 2 Hz for two seconds; the bus lists the sensor twice, as its own component and among its children
+            int reports = Regex.Matches(log, "CaptureLidar:" + capture.id + " sending message").Count;
+            Assert.InRange(reports, 6, 10);
+
+            var lidars = (IDictionary)typeof(LidarVisualizer).GetField("lidarsDict", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LidarVisualizer.Instance);
+            Assert.Same(capture, lidars[capture.id]);
+            Assert.True(PointCloudManager_PerFrame.Instance);
+            Assert.True(PointCloudManager_Persistent.Instance);
+        }
+    }
+}

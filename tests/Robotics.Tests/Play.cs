@@ -17,6 +17,12 @@ namespace Robotics.Tests
         static readonly string Assets = FindAssets();
         static readonly HttpClient http = new HttpClient { BaseAddress = new Uri("http://localhost:1234") };
 
+        static Play() => AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+        {
+            Engine.Reset();
+            if (data != null) Directory.Delete(data, true);
+        };
+
         static string FindAssets()
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
@@ -25,9 +31,12 @@ namespace Robotics.Tests
             throw new DirectoryNotFoundException("src/Assets");
         }
 
+        static string data;
+
         public static Player Scene(string scene, int frames = 2)
         {
-            string data = Directory.CreateTempSubdirectory("robotics").FullName;
+            if (data != null) Directory.Delete(data, true);
+            data = Directory.CreateTempSubdirectory("robotics").FullName;
             Directory.CreateDirectory(Path.Combine(data, "JSON"));
             File.Copy(Path.Combine(Assets, "JSON", "Nodes.json"), Path.Combine(data, "JSON", "Nodes.json"));
             var player = new Player(data);

@@ -303,12 +303,6 @@ namespace UnityEngine
             if (!(o is null) && !o.destroyed && !destroyQueue.Contains(o)) destroyQueue.Add(o);
         }
 
-        internal static void KeepOnLoad(Object o)
-        {
-            if (o is Component c) c.gameObject.Root.keepOnLoad = true;
-            else if (o is GameObject g) g.Root.keepOnLoad = true;
-        }
-
         static void ProcessDestroy()
         {
             while (destroyQueue.Count > 0)
@@ -368,7 +362,7 @@ namespace UnityEngine
             }
             if (!additive)
             {
-                foreach (var g in objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray()) DestroyNow(g);
+                foreach (var g in objects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(g);
                 ProcessDestroy();
                 coroutines.RemoveAll(c => c.owner.destroyed);
             }

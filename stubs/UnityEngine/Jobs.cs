@@ -73,8 +73,7 @@ namespace UnityEngine.Jobs
 
 namespace Unity.Collections
 {
-    public enum Allocator { Invalid, None, Temp, TempJob, Persistent }
-    public enum NativeArrayOptions { UninitializedMemory, ClearMemory }
+    public enum Allocator { Temp, TempJob, Persistent }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class ReadOnlyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class WriteOnlyAttribute : Attribute { }
@@ -83,7 +82,7 @@ namespace Unity.Collections
     {
         internal T[] m_Array;
 
-        public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory)
+        public NativeArray(int length, Allocator allocator)
         {
             // blittable elements are pinned so that a pointer to them stays valid
             m_Array = RuntimeHelpers.IsReferenceOrContainsReferences<T>() ? new T[length] : GC.AllocateArray<T>(length, pinned: true);
@@ -91,7 +90,6 @@ namespace Unity.Collections
         public NativeArray(T[] array, Allocator allocator) : this(array.Length, allocator) => Array.Copy(array, m_Array, array.Length);
 
         public int Length => m_Array.Length;
-        public bool IsCreated => m_Array != null;
         public T this[int index] { get => m_Array[index]; set => m_Array[index] = value; }
         public T[] ToArray() => (T[])m_Array.Clone();
         public void Dispose() { }

@@ -17,7 +17,6 @@ namespace UnityEngine
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) => m_Name = value;
-        public int GetInstanceID() => instanceId;
 
         // like Unity: a destroyed object compares equal to null
         static bool IsNull(Object o) => o is null || o.destroyed;
@@ -33,7 +32,6 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
-        public static void DontDestroyOnLoad(Object obj) => Engine.KeepOnLoad(obj);
 
         public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, false, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Instantiate(original, parent, false, null);
@@ -50,7 +48,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal Transform m_Transform;
         internal bool m_Active = true;
-        internal bool isAssetRoot, keepOnLoad;
+        internal bool isAssetRoot;
         public int layer;
         public string tag = "Untagged";
 
@@ -105,7 +103,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
+        internal Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
@@ -141,7 +139,6 @@ namespace UnityEngine
         internal override void SetName(string value) => m_GameObject.name = value;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
@@ -161,7 +158,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -172,10 +168,7 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => Engine.Asset<T>();
-    }
+    public class ScriptableObject : Object { }
 
     public class Transform : Component, IEnumerable
     {

@@ -201,9 +201,9 @@ namespace UnityEngine
         public void Dispose() => Release();
     }
 
-    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4, RGBAHalf = 17 }
+    public enum TextureFormat { ARGB32 = 5, RGBAHalf = 17 }
     public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2 }
-    public enum MeshTopology { Triangles = 0, Lines = 3, Points = 5 }
+    public enum MeshTopology { Points = 5 }
 
     public class Texture : Object
     {
@@ -289,7 +289,7 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 
     public class GUIStyleState
     {

@@ -71,14 +71,11 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public class BaseEventData { }
-    public class PointerEventData : BaseEventData { }
-    public class UIBehaviour : MonoBehaviour { }
+    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+    public class PointerEventData { }
 
-    public class EventSystem : UIBehaviour
+    public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
         void OnEnable() => current = this;
@@ -89,27 +86,25 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public class Graphic : UIBehaviour
+    public class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         public Color color { get => m_Color; set => m_Color = value; }
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
         public string text { get => m_Text; set => m_Text = value; }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         [SerializeField] bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
@@ -190,7 +185,7 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> options) => m_Options.AddRange(options.Select(o => new OptionData(o)));
     }
 
-    public class LayoutElement : UIBehaviour
+    public class LayoutElement : MonoBehaviour
     {
         [SerializeField] float m_PreferredHeight;
         public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }

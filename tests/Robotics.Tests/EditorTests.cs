@@ -20,9 +20,7 @@ namespace Robotics.Tests
         // right-click opens the catalog at the pointer; clicking an entry places a node there
         static GameObject Create(Player player, float x, float y, params string[] entry)
         {
-            player.Run($"mouse {x} {y}");
-            player.Run("press 1");
-            player.Run("release 1");
+            Click(player, new Vector3(x, y, 0), 1);
             foreach (var group in entry.Take(entry.Length - 1))
                 if (!GameObject.Find("btn" + group).GetComponent<ListNodeFunctions>().childrenPanel.activeSelf)
                     player.Run($"click btn{group}/btnArrow");
@@ -127,29 +125,22 @@ namespace Robotics.Tests
             var player = Scene("NodeGraph");
             var a = Create(player, 700, 700, "Composite", "Sequence");
             var b = Create(player, 1100, 700, "Composite", "Selector");
-            Mouse(player, Part(a, "Body"));
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, Part(a, "Body"));
             Assert.True(Selected(a));
             Assert.Same(Object.FindObjectOfType<MaterialChange>().selectedMaterials[0], a.transform.GetChild(0).GetComponent<MeshRenderer>().materials[0]);
 
             player.Run("key LeftShift");
-            Mouse(player, Part(b, "Body"));
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, Part(b, "Body"));
             player.Run("keyup LeftShift");
             Assert.True(Selected(a) && Selected(b));
             Assert.Equal("MultiSelect", a.transform.parent.name);
 
             player.Run("key LeftControl");
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, Part(b, "Body"));
             player.Run("keyup LeftControl");
             Assert.False(Selected(b));
 
-            player.Run("mouse 300 900");
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, new Vector3(300, 900, 0));
             Assert.Empty(Controller.selectedGameObjects);
             Drag(player, new Vector3(500, 900, 0), new Vector3(1300, 500, 0));
             Assert.True(Selected(a) && Selected(b));
@@ -175,9 +166,7 @@ namespace Robotics.Tests
             Assert.NotEqual(line[0], moved[0]);
 
             player.Run("key LeftShift");
-            Mouse(player, Part(b, "Body"));
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, Part(b, "Body"));
             player.Run("keyup LeftShift");
             player.Step(2);
             var gizmo = GameObject.Find("MoveGizmo");
@@ -199,9 +188,7 @@ namespace Robotics.Tests
             var b = Create(player, 800, 350, "Composite", "Selector");
             Link(player, a, b);
             string name = a.name;
-            Mouse(player, Part(a, "Body"));
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, Part(a, "Body"));
             player.Run("key Delete");
             player.Run("keyup Delete");
             Assert.Null(GameObject.Find(name));
@@ -309,9 +296,7 @@ namespace Robotics.Tests
         {
             var player = Scene("NodeGraph");
             var cam = Camera.main;
-            player.Run("mouse 300 900");
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, new Vector3(300, 900, 0));
             Drag(player, new Vector3(900, 500, 0), new Vector3(1100, 500, 0), 2);
             player.Step(5);
             Assert.True(cam.transform.position.x < -0.5f);

@@ -68,6 +68,14 @@ namespace Robotics.Tests
 
         public static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
+        // the pointer to a screen point, then a click of the mouse button
+        public static void Click(Player player, Vector3 screen, int button = 0)
+        {
+            player.Run($"mouse {screen.x} {screen.y}");
+            player.Run("press " + button);
+            player.Run("release " + button);
+        }
+
         public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
         // what the code logs while the action runs

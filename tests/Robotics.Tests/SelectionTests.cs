@@ -16,9 +16,7 @@ namespace Robotics.Tests
         {
             var player = Frozen(new Vector3(0, 3, -12), new Vector3(3, 3, -12), new Vector3(-3, 3, -12));
             var renderers = AgentToRenderers.Instance;
-            Mouse(player, Screen(new Vector3(3, 3, -12)));
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, Screen(new Vector3(3, 3, -12)));
             Assert.Equal(new[] { 1 }, renderers.selectedAgents);
             Assert.Same(renderers.highlightMat, renderers.GetAgentRenderer(1).material);
             player.Step(30);
@@ -55,17 +53,13 @@ namespace Robotics.Tests
             player.Run("mouse 1100 260");
             player.Run("release 0");
             player.Run("keyup LeftAlt");
-            player.Run("mouse 1100 460");
-            player.Run("press 0");
-            player.Run("release 0");
+            Click(player, new Vector3(1100, 460, 0));
             var volume = Object.FindObjectOfType<BoundingVolume>();
             Assert.Equal(2, volume.transform.localScale.y, 3);
             Assert.True(volume.transform.localScale.x > 1 && volume.transform.localScale.z > 1);
             Assert.Equal(1, volume.transform.position.y, 3);
 
-            Mouse(player, Screen(volume.transform.position));
-            player.Run("press 1");
-            player.Run("release 1");
+            Click(player, Screen(volume.transform.position), 1);
             player.Run("choose ddVolumeTag 1");
             Assert.Equal("Danger", volume.tag);
         }

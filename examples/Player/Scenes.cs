@@ -179,13 +179,13 @@ namespace RoboticsPlayer
             volume.Add<BoxCollider>();
             volume.Add<MeshRenderer>();
 
-            var menuAgent = Engine.Prefab("MenuAgent");
+            var menuAgent = Engine.Prefab("MenuAgent", typeof(RectTransform));
             menuAgent.Add<Image>();
             menuAgent.Add<Button>();
             menuAgent.Add<MenuAgentSelect>();
             Label("Text", menuAgent.transform);
 
-            var taskGroup = Engine.Prefab("TaskGroup");
+            var taskGroup = Engine.Prefab("TaskGroup", typeof(RectTransform));
             taskGroup.Add<Image>();
             taskGroup.Add<Button>();
             taskGroup.Add<IndividualAgentTaskList>();
@@ -368,7 +368,7 @@ namespace RoboticsPlayer
             marquee.Add<MarqueeSelect>();
             marquee.Add<MarqueeObject>();
 
-            var listNode = Engine.Prefab("ListNode");
+            var listNode = Engine.Prefab("ListNode", typeof(RectTransform));
             var listFunctions = listNode.Add<ListNodeFunctions>(l => l.hoverColor = Color.blue);
             listNode.Add<LayoutElement>(l => l.preferredHeight = 30);
             var arrow = Button("btnArrow", listNode.transform, ">");
@@ -384,7 +384,7 @@ namespace RoboticsPlayer
             listFunctions.childrenPanel = Ui("pnlChildren", listNode.transform, false);
             listFunctions.ThreeDNodePrefab = node;
 
-            var searchResult = Engine.Prefab("SearchResult");
+            var searchResult = Engine.Prefab("SearchResult", typeof(RectTransform));
             searchResult.Add<Image>();
             var resultButton = searchResult.Add<Button>();
             Label("Text", searchResult.transform);
@@ -395,12 +395,12 @@ namespace RoboticsPlayer
             });
             Wire(resultButton.onClick, resultFunctions, "FindListNode");
 
-            var metaPoint = Engine.Prefab("MetaDataPoint");
+            var metaPoint = Engine.Prefab("MetaDataPoint", typeof(RectTransform));
             metaPoint.Add<LayoutElement>(l => l.preferredHeight = 25);
             Label("Title", metaPoint.transform);
             Label("Value", metaPoint.transform);
 
-            var configButton = Engine.Prefab("ConfigButton");
+            var configButton = Engine.Prefab("ConfigButton", typeof(RectTransform));
             var loadControls = configButton.Add<LoadConfigButtonControls>(l =>
             {
                 l.normalColor = Color.black;

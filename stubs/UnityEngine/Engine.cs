@@ -51,9 +51,9 @@ namespace UnityEngine
         }
 
         // a template outside the scene, for Instantiate
-        public static GameObject Prefab(string name)
+        public static GameObject Prefab(string name, params Type[] components)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, components);
             go.isAssetRoot = true;
             return go;
         }

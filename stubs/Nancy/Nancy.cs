@@ -81,11 +81,6 @@ namespace Nancy
             result = this[binder.Name];
             return true;
         }
-        public override bool TryGetIndex(GetIndexBinder binder, object[] indexes, out object result)
-        {
-            result = this[indexes[0].ToString()];
-            return true;
-        }
     }
 
     // a route or query value that converts to the type it is used as

@@ -14,7 +14,7 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         public bool isTrigger;
 
-        public Collider() { lock (all) all.Add(this); }
+        public Collider() { all.Add(this); }
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
         // the local box that the collider occupies
@@ -134,13 +134,8 @@ namespace UnityEngine
 
         internal static (Collider collider, Bounds bounds)[] Snapshot()
         {
-            Collider[] cols;
-            lock (Collider.all)
-            {
-                Collider.all.RemoveAll(c => c.destroyed);
-                cols = Collider.all.ToArray();
-            }
-            return cols.Where(c => c.enabled && c.gameObject.Live).Select(c => (c, c.bounds)).ToArray();
+            Collider.all.RemoveAll(c => c.destroyed);
+            return Collider.all.Where(c => c.enabled && c.gameObject.Live).Select(c => (c, c.bounds)).ToArray();
         }
 
         // the nearest collider on the masked layers within the distance; one that holds the origin is not hit
@@ -176,9 +171,8 @@ namespace UnityEngine
         internal static void Triggers()
         {
             var scene = Snapshot();
-            lock (Collider.all)
-                foreach (var t in Collider.all.Where(c => c.isTrigger && !(c.enabled && c.gameObject.Live)))
-                    t.touching.Clear();
+            foreach (var t in Collider.all.Where(c => c.isTrigger && !(c.enabled && c.gameObject.Live)))
+                t.touching.Clear();
             foreach (var (trigger, tb) in scene.Where(s => s.collider.isTrigger))
             {
                 var now = scene.Where(s => s.collider.gameObject != trigger.gameObject && tb.Intersects(s.bounds)).Select(s => s.collider).ToList();

@@ -200,6 +200,11 @@ namespace UnityEngine
             if (!b.started && !startQueue.Contains(b)) startQueue.Add(b);
         }
 
+        static void Wake(GameObject g)
+        {
+            foreach (var c in g.components.ToArray()) Wake(c);
+        }
+
         static void Sleep(GameObject g)
         {
             foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
@@ -217,8 +222,7 @@ namespace UnityEngine
             foreach (var g in go.Descendants().ToArray())
             {
                 if (before) Sleep(g);
-                else if (g.Live)
-                    foreach (var c in g.components.ToArray()) Wake(c);
+                else if (g.Live) Wake(g);
             }
         }
 
@@ -360,19 +364,13 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + name + "' couldn't be loaded: no builder is registered under that name");
                 return;
             }
-            if (!additive)
-            {
-                foreach (var g in objects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(g);
-                ProcessDestroy();
-                coroutines.RemoveAll(c => c.owner.destroyed);
-            }
+            if (!additive) DestroyAll();
             var created = loading = new List<GameObject>();
             try { build(); }
             finally { loading = null; }
             // like a loaded scene: every active object wakes once all of them exist
             foreach (var g in created)
-                if (g.Live)
-                    foreach (var c in g.components.ToArray()) Wake(c);
+                if (g.Live) Wake(g);
         }
         #endregion
 
@@ -408,8 +406,7 @@ namespace UnityEngine
             }
             finally { cloning--; }
             if (loading == null && root.Live)
-                foreach (var g in root.Descendants(false).ToArray())
-                    foreach (var c in g.components.ToArray()) Wake(c);
+                foreach (var g in root.Descendants(false).ToArray()) Wake(g);
             return (T)map[original];
         }
 

@@ -326,7 +326,7 @@ public class JsonController : MonoBehaviour
         public bool CheckNameCharacters(string name)
         {
                 bool isCorrectFormat = false;
-                Regex rx = new Regex(@"^[a-zA-Z0-9 ]*$"); // regex for upper, lower case and numbers
+                Regex rx = new Regex(@"^[a-zA-Z0-9 ]+$"); // regex for upper, lower case and numbers
                 if (rx.IsMatch(name))
                 {
                         isCorrectFormat = true;

@@ -46,6 +46,8 @@ namespace Robotics.Tests
             Drag(player, Screen(from), Part(child, "ParentSelector"));
         }
 
+        static Vector3 OnLink(Node_Link link) => Screen(link.transform.Find("Link Collider 10").position);
+
         static void Undo(Player player)
         {
             player.Run("key LeftControl");
@@ -117,6 +119,10 @@ namespace Robotics.Tests
             Link(player, a, b);
             Drag(player, Part(b, "ChildSelector"), Part(b, "ParentSelector"));
             Assert.Single(master.links);
+
+            var c = Create(player, 1200, 700, "Sequence");
+            Drag(player, Part(c, "ChildSelector"), new Vector3(1500, 200, 0));
+            Assert.Single(master.links);
         }
 
         [Fact]
@@ -187,7 +193,10 @@ namespace Robotics.Tests
             var a = Create(player, 800, 700, "Composite", "Sequence");
             var b = Create(player, 800, 350, "Composite", "Selector");
             Link(player, a, b);
-            string name = a.name;
+            string name = a.name, linkName = NodeGraphMaster.Instance.links.Values.Single().name;
+            Click(player, new Vector3(300, 900, 0));
+            Click(player, OnLink(NodeGraphMaster.Instance.links.Values.Single()));
+            Click(player, new Vector3(300, 900, 0));
             Click(player, Part(a, "Body"));
             player.Run("key Delete");
             player.Run("keyup Delete");
@@ -198,6 +207,8 @@ namespace Robotics.Tests
             Undo(player);
             Assert.NotNull(GameObject.Find(name));
             Assert.Single(GameObject.FindGameObjectsWithTag("Link"));
+            Assert.DoesNotContain("Exception", Log(() => { Undo(player); Undo(player); Undo(player); }));
+            Assert.True(Selected(GameObject.Find(linkName)));
 
             player.Run("click btnClearAll");
             Assert.Empty(Object.FindObjectsOfType<NodeData>());
@@ -289,6 +300,12 @@ namespace Robotics.Tests
             Assert.Equal("Sequence,Hover,Selector", Order("btnDepthFirst"));
             Assert.Equal("Sequence,Selector,Hover", Order("btnBreadthFirst"));
             Assert.Equal(3, Regex.Matches(Log(() => player.Run("click btnDepthFirst")), "Executed TestAction").Count);
+
+            Click(player, new Vector3(300, 900, 0));
+            Click(player, OnLink(NodeGraphMaster.Instance.links.Values.Single(l => l.endNode.gameObject == second)));
+            player.Run("key Delete");
+            player.Run("keyup Delete");
+            Assert.Equal("Sequence,Selector", Order("btnDepthFirst"));
         }
 
         [Fact]

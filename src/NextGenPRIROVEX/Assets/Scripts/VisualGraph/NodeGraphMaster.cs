@@ -87,6 +87,7 @@ namespace NodeGraph
         public void SetLinkStart(NodeSelector g, MouseInteractionType t)
         {
             linkStart = new linkParam(g, t);
+            linkActive = false;
         }
 
         public void SetLinkEnd(NodeSelector g, MouseInteractionType t)
@@ -171,6 +172,8 @@ namespace NodeGraph
                             }
                             
 
+                            item.Value.ElementAt(i).startNode.RemoveChild(item.Value.ElementAt(i).endNode);
+                            item.Value.ElementAt(i).endNode.Parent = null;
                             FindObjectOfType<Controller>().PrepairLinkForDeletion(item.Value.ElementAt(i).gameObject);
                             Destroy(item.Value.ElementAt(i).gameObject);
                         }
@@ -194,6 +197,8 @@ namespace NodeGraph
             }
             var rem = new LinkHash(link.startNode, link.endNode);
             links.Remove(rem);
+            link.startNode.RemoveChild(link.endNode);
+            link.endNode.Parent = null;
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ public class MultiSelectActions : MonoBehaviour
         else
         {
             moveGizmo.SetActive(false);     //otherwise, turn off the Gizmo until the group selection regains 2 or more selections
+            previousCount = 0;
         }
     }
 

@@ -213,6 +213,7 @@ public class UndoController : MonoBehaviour
             nodeGraphMaster.SetLinkStart(parent.transform.Find("ChildSelector").GetComponent<ChildSelectorInteractions>(), MouseInteractionType.Child);
             nodeGraphMaster.SetLinkEnd(child.transform.Find("ParentSelector").GetComponent<ParentSelectorInteractions>(), MouseInteractionType.Parent);
             nodeGraphMaster.Link(false);
+            nodeGraphMaster.links[new LinkHash(parent.GetComponent<Graph_Node_Game>(), child.GetComponent<Graph_Node_Game>())].name = link.linkName;
         }
     }
 }

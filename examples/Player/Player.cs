@@ -105,7 +105,7 @@ namespace RoboticsPlayer
             return t.name;
         }
 
-        // what the screen would show: texts, fields, dropdowns, sliders, 3D texts and GUI labels
+        // what the screen would show: texts, fields, dropdowns, sliders, 3D texts, GUI labels and the cursor
         public static string Show()
         {
             var sb = new StringBuilder();
@@ -122,6 +122,8 @@ namespace RoboticsPlayer
                 sb.AppendLine("mesh " + m.transform.parent?.name + "/" + m.name + ": " + m.text);
             foreach (var g in Engine.GuiTexts)
                 sb.AppendLine("gui " + g);
+            if (Engine.CursorTexture != null)
+                sb.AppendLine("cursor " + Engine.CursorTexture.name);
             return sb.ToString().TrimEnd();
         }
     }

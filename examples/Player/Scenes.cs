@@ -188,8 +188,9 @@ namespace RoboticsPlayer
             var taskGroup = Engine.Prefab("TaskGroup", typeof(RectTransform));
             taskGroup.Add<Image>();
             taskGroup.Add<Button>();
-            taskGroup.Add<IndividualAgentTaskList>();
+            var taskList = taskGroup.Add<IndividualAgentTaskList>();
             Label("Text", taskGroup.transform);
+            Button("btnSelect", taskGroup.transform, "Select", taskList, "SelectList");
 
             // the world
             Go("Floor", null, new Vector3(0, -0.5f, 0), layer: FloorLayer).Add<BoxCollider>(b => b.size = new Vector3(200, 1, 200));
@@ -411,6 +412,7 @@ namespace RoboticsPlayer
             Wire(configButtonComp.onClick, loadControls, "LoadConfig");
             Wire(configButtonComp.onClick, loadControls, "ToggleSelectedColor", true);
             Label("Text", configButton.transform);
+            OnPointer(configButton, loadControls, "ToggleHoverColor", true, false);
 
             // the graph
             var cam = MainCamera(null, new Vector3(0, 0, -20));
@@ -418,7 +420,7 @@ namespace RoboticsPlayer
             cam.orthographicSize = 10;
             cam.gameObject.Add<GraphMouseMove>(g =>
             {
-                g.panSpeed = 0.05f;
+                g.panSpeed = 0.0023f; // the view follows a drag about as far as the pointer moves
                 g.scrollSpeed = 10;
                 g.minZoom = 5;
             });
@@ -472,15 +474,16 @@ namespace RoboticsPlayer
             Button("btnSearch", createPanel.transform, "Search", search, "SearchWithText");
             search.pnlSearchResults = Ui("pnlSearchResults", createPanel.transform, false);
             var viewport = Ui("Viewport", createPanel.transform);
-            ((RectTransform)viewport.transform).sizeDelta = new Vector2(300, 600);
+            ((RectTransform)viewport.transform).sizeDelta = new Vector2(300, 400);
             OnPointer(viewport, controller, "OverIndenturedList", true, false);
             catalog.contentPanel = Ui("pnlContent", viewport.transform);
-            ((RectTransform)catalog.contentPanel.transform).sizeDelta = new Vector2(300, 600);
+            ((RectTransform)catalog.contentPanel.transform).sizeDelta = new Vector2(300, 400);
+            catalog.contentPanel.Add<CatalogLayout>();
 
             controller.nodeCreatePanel = createPanel;
             controller.moveParentObject = multiSelect;
             controller.nodeMaster = master;
-            controller.scrollIcon = new Texture2D(16, 16);
+            controller.scrollIcon = new Texture2D(16, 16) { name = "ScrollIcon" };
             var metaPanel = Ui("pnlMetaData", canvas, false);
             metaPanel.Add<MetaDataDisplayController>(m =>
             {
@@ -500,8 +503,9 @@ namespace RoboticsPlayer
             json.statusMessageText = Label("txtStatus", savePanel.transform, "", false);
             Button("btnSaveAs", savePanel.transform, "Save", json, "SaveConfigAs");
             json.overwritePanel = Ui("pnlOverwrite", canvas, false);
-            Button("btnOverwrite", json.overwritePanel.transform, "Overwrite", json, "OverwriteConfigFile");
-            Button("btnCancelOverwrite", json.overwritePanel.transform, "Cancel", json, "CancelOverwrite");
+            foreach (var button in new[] { Button("btnOverwrite", json.overwritePanel.transform, "Overwrite", json, "OverwriteConfigFile"),
+                Button("btnCancelOverwrite", json.overwritePanel.transform, "Cancel", json, "CancelOverwrite") })
+                Wire(button.onClick, json.overwritePanel, "SetActive", false);
             json.globalStatusMessage = Label("txtGlobalStatus", canvas, "", false).gameObject.Add<GlobalStatusUpdate>();
             json.txtCurrentConfig = Label("txtCurrentConfig", canvas, "Current Config: None");
             Toggle("btnSave", canvas, "Save as", savePanel);

@@ -36,7 +36,7 @@ namespace Nancy
         };
     }
 
-    public class ResponseFormatter
+    public class ResponseMaker
     {
         // public properties and fields, camelCase; non-finite floats allowed
         internal static readonly JsonSerializerOptions Json = new JsonSerializerOptions
@@ -71,11 +71,11 @@ namespace Nancy
         internal string Body;
     }
 
-    public class DynamicDictionary : DynamicObject
+    public class CapturedValues : DynamicObject
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         internal void Add(string name, object value) => values[name] = value;
-        public dynamic this[string name] => new DynamicDictionaryValue(values.TryGetValue(name, out var v) ? v : null);
+        public dynamic this[string name] => new CapturedValue(values.TryGetValue(name, out var v) ? v : null);
         public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
             result = this[binder.Name];
@@ -84,14 +84,14 @@ namespace Nancy
     }
 
     // a route or query value that converts to the type it is used as
-    public class DynamicDictionaryValue
+    public class CapturedValue
     {
         readonly object value;
-        public DynamicDictionaryValue(object value) { this.value = value; }
-        public static implicit operator int(DynamicDictionaryValue v) => Convert.ToInt32(v.value, CultureInfo.InvariantCulture);
-        public static implicit operator float(DynamicDictionaryValue v) => Convert.ToSingle(v.value, CultureInfo.InvariantCulture);
-        public static implicit operator decimal(DynamicDictionaryValue v) => Convert.ToDecimal(v.value, CultureInfo.InvariantCulture);
-        public static implicit operator string(DynamicDictionaryValue v) => v.ToString();
+        public CapturedValue(object value) { this.value = value; }
+        public static implicit operator int(CapturedValue v) => Convert.ToInt32(v.value, CultureInfo.InvariantCulture);
+        public static implicit operator float(CapturedValue v) => Convert.ToSingle(v.value, CultureInfo.InvariantCulture);
+        public static implicit operator decimal(CapturedValue v) => Convert.ToDecimal(v.value, CultureInfo.InvariantCulture);
+        public static implicit operator string(CapturedValue v) => v.ToString();
         public override string ToString() => Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
@@ -122,11 +122,11 @@ namespace Nancy
             Pattern = new Regex(regex.ToString(), RegexOptions.IgnoreCase);
         }
 
-        internal DynamicDictionary Match(string method, string path)
+        internal CapturedValues Match(string method, string path)
         {
             var m = Method == method ? Pattern.Match(path) : System.Text.RegularExpressions.Match.Empty;
             if (!m.Success) return null;
-            var parameters = new DynamicDictionary();
+            var parameters = new CapturedValues();
             foreach (var (name, constraint) in captures)
             {
                 string text = m.Groups[name].Value;
@@ -142,11 +142,11 @@ namespace Nancy
         }
     }
 
-    public class RouteBuilder
+    public class RouteTable
     {
         readonly string method;
         readonly NancyModule module;
-        internal RouteBuilder(string method, NancyModule module)
+        internal RouteTable(string method, NancyModule module)
         {
             this.method = method;
             this.module = module;
@@ -172,14 +172,14 @@ namespace Nancy
         protected NancyModule(string modulePath)
         {
             this.modulePath = modulePath;
-            Get = new RouteBuilder("GET", this);
-            Post = new RouteBuilder("POST", this);
+            Get = new RouteTable("GET", this);
+            Post = new RouteTable("POST", this);
         }
 
-        public RouteBuilder Get { get; }
-        public RouteBuilder Post { get; }
+        public RouteTable Get { get; }
+        public RouteTable Post { get; }
         public Request Request { get; set; }
-        public ResponseFormatter Response { get; } = new ResponseFormatter();
+        public ResponseMaker Response { get; } = new ResponseMaker();
     }
 
     public class DefaultNancyBootstrapper
@@ -324,7 +324,7 @@ namespace Nancy.Hosting.Self
         {
             string path = Uri.UnescapeDataString(http.Url.AbsolutePath), body;
             using (var reader = new StreamReader(http.InputStream)) body = reader.ReadToEnd();
-            var query = new DynamicDictionary();
+            var query = new CapturedValues();
             foreach (string key in http.QueryString.AllKeys.Where(k => k != null)) query.Add(key, http.QueryString[key]);
             foreach (var type in modules)
             {

@@ -38,6 +38,8 @@ namespace UnityEngine
 
         internal static readonly List<string> gui = new List<string>();
         public static IReadOnlyList<string> GuiTexts { get; private set; } = new string[0];
+        // the texture Cursor.SetCursor set last; null is the system cursor
+        public static Texture2D CursorTexture { get; internal set; }
         public static string DataPath { get; set; } = "Assets";
         public static bool QuitRequested { get; internal set; }
 
@@ -112,6 +114,8 @@ namespace UnityEngine
             Call("Update");
             ResumeCoroutines(false);
             Call("LateUpdate");
+            // what Update and LateUpdate destroyed is gone before rendering and end-of-frame coroutines
+            ProcessDestroy();
             foreach (var cam in Object.FindObjectsOfType<Camera>())
                 if (cam.enabled) cam.PostRender();
             gui.Clear();
@@ -166,6 +170,7 @@ namespace UnityEngine
             frameCount = 0;
             QuitRequested = false;
             Camera.onPostRender = null;
+            CursorTexture = null;
         }
         #endregion
 
@@ -328,11 +333,11 @@ namespace UnityEngine
                 foreach (var g in all)
                 {
                     foreach (var c in g.components) c.destroyed = true;
-                    behaviours.RemoveAll(b => b.m_GameObject == g);
+                    behaviours.RemoveAll(b => b.holder == g);
                     objects.Remove(g);
                     g.destroyed = true;
                 }
-                go.transform.m_Parent?.children.Remove(go.transform);
+                go.transform.parentTransform?.children.Remove(go.transform);
             }
             else if (o is Component c && !(c is Transform))
             {
@@ -375,7 +380,7 @@ namespace UnityEngine
         #endregion
 
         #region instantiate
-        internal static T Instantiate<T>(T original, Transform parent, bool placed, (Vector3 position, Quaternion rotation)? pose) where T : Object
+        internal static T Instantiate<T>(T original, Transform parent, (Vector3 position, Quaternion rotation)? pose) where T : Object
         {
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
@@ -416,11 +421,11 @@ namespace UnityEngine
             {
                 layer = source.layer,
                 tag = source.tag,
-                m_Active = source.m_Active
+                isActive = source.isActive
             };
             if (parent != null)
             {
-                go.transform.m_Parent = parent;
+                go.transform.parentTransform = parent;
                 parent.children.Add(go.transform);
             }
             map[source] = go;
@@ -643,11 +648,11 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt
+        None, Backspace, Tab, Return, Escape, Space,
+        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete, UpArrow, DownArrow, RightArrow, LeftArrow,
+        RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt
     }
 
     public static class Input

@@ -80,21 +80,21 @@ namespace Unity.Collections
 
     public struct NativeArray<T> : IDisposable, IEnumerable<T> where T : struct
     {
-        internal T[] m_Array;
+        internal T[] items;
 
         public NativeArray(int length, Allocator allocator)
         {
             // blittable elements are pinned so that a pointer to them stays valid
-            m_Array = RuntimeHelpers.IsReferenceOrContainsReferences<T>() ? new T[length] : GC.AllocateArray<T>(length, pinned: true);
+            items = RuntimeHelpers.IsReferenceOrContainsReferences<T>() ? new T[length] : GC.AllocateArray<T>(length, pinned: true);
         }
-        public NativeArray(T[] array, Allocator allocator) : this(array.Length, allocator) => Array.Copy(array, m_Array, array.Length);
+        public NativeArray(T[] array, Allocator allocator) : this(array.Length, allocator) => Array.Copy(array, items, array.Length);
 
-        public int Length => m_Array.Length;
-        public T this[int index] { get => m_Array[index]; set => m_Array[index] = value; }
-        public T[] ToArray() => (T[])m_Array.Clone();
+        public int Length => items.Length;
+        public T this[int index] { get => items[index]; set => items[index] = value; }
+        public T[] ToArray() => (T[])items.Clone();
         public void Dispose() { }
-        public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)m_Array).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => m_Array.GetEnumerator();
+        public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
 }
 
@@ -108,6 +108,6 @@ namespace Unity.Collections.LowLevel.Unsafe
     public static class NativeArrayUnsafeUtility
     {
         public static unsafe void* GetUnsafePtr<T>(this NativeArray<T> nativeArray) where T : struct =>
-            System.Runtime.CompilerServices.Unsafe.AsPointer(ref MemoryMarshal.GetArrayDataReference(nativeArray.m_Array));
+            System.Runtime.CompilerServices.Unsafe.AsPointer(ref MemoryMarshal.GetArrayDataReference(nativeArray.items));
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
@@ -227,15 +226,15 @@ namespace UnityEngine
     [StructLayout(LayoutKind.Sequential)]
     public struct Bounds
     {
-        Vector3 m_Center;
-        Vector3 m_Extents;
+        Vector3 middle;
+        Vector3 halfSize;
 
-        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 size { get => m_Extents * 2; set => m_Extents = value * 0.5f; }
-        public Vector3 min => m_Center - m_Extents;
-        public Vector3 max => m_Center + m_Extents;
+        public Bounds(Vector3 center, Vector3 size) { middle = center; halfSize = size * 0.5f; }
+        public Vector3 center { get => middle; set => middle = value; }
+        public Vector3 extents => halfSize;
+        public Vector3 size { get => halfSize * 2; set => halfSize = value * 0.5f; }
+        public Vector3 min => middle - halfSize;
+        public Vector3 max => middle + halfSize;
 
         public bool Contains(Vector3 p)
         {
@@ -296,26 +295,26 @@ namespace UnityEngine
     [StructLayout(LayoutKind.Sequential)]
     public struct Ray
     {
-        Vector3 m_Origin;
-        Vector3 m_Direction;
+        Vector3 start;
+        Vector3 heading;
 
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+        public Ray(Vector3 origin, Vector3 direction) { start = origin; heading = direction.normalized; }
+        public Vector3 origin => start;
+        public Vector3 direction => heading;
+        public Vector3 GetPoint(float distance) => start + heading * distance;
     }
 
     public struct Plane
     {
-        Vector3 m_Normal;
-        float m_Distance;
+        Vector3 facing;
+        float offset;
 
         public Plane(Vector3 a, Vector3 b, Vector3 c)
         {
-            m_Normal = Vector3.Cross(b - a, c - a).normalized;
-            m_Distance = -Vector3.Dot(m_Normal, a);
+            facing = Vector3.Cross(b - a, c - a).normalized;
+            offset = -Vector3.Dot(facing, a);
         }
-        public bool GetSide(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance > 0;
+        public bool GetSide(Vector3 point) => Vector3.Dot(facing, point) + offset > 0;
     }
 
     public static class Mathf
@@ -364,13 +363,13 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        int m_Mask;
+        int bits;
         // the layer names, set by the scene
         internal static readonly string[] names = new string[32];
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask m) => m.m_Mask;
-        public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
+        public int value { get => bits; set => bits = value; }
+        public static implicit operator int(LayerMask m) => m.bits;
+        public static implicit operator LayerMask(int v) => new LayerMask { bits = v };
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
         public static int GetMask(params string[] layers)
         {

@@ -12,11 +12,11 @@ namespace UnityEngine
         static int lastId;
         internal readonly int instanceId = Interlocked.Increment(ref lastId);
         internal bool destroyed;
-        string m_Name = "";
+        string objectName = "";
 
         public string name { get => GetName(); set => SetName(value); }
-        internal virtual string GetName() => m_Name;
-        internal virtual void SetName(string value) => m_Name = value;
+        internal virtual string GetName() => objectName;
+        internal virtual void SetName(string value) => objectName = value;
 
         // like Unity: a destroyed object compares equal to null
         static bool IsNull(Object o) => o is null || o.destroyed;
@@ -33,10 +33,10 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Instantiate(original, parent, false, null);
+        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Instantiate(original, parent, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Engine.Instantiate(original, null, true, (position, rotation));
+            Engine.Instantiate(original, null, (position, rotation));
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object =>
@@ -46,8 +46,8 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal Transform m_Transform;
-        internal bool m_Active = true;
+        internal Transform ownTransform;
+        internal bool isActive = true;
         internal bool isAssetRoot;
         public int layer;
         public string tag = "Untagged";
@@ -58,33 +58,33 @@ namespace UnityEngine
         {
             this.name = name;
             bool rect = components != null && components.Contains(typeof(RectTransform));
-            m_Transform = rect ? new RectTransform() : new Transform();
-            Attach(m_Transform);
+            ownTransform = rect ? new RectTransform() : new Transform();
+            Attach(ownTransform);
             Engine.Created(this);
             if (components != null)
                 foreach (var t in components)
                     if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
 
-        public Transform transform => m_Transform;
-        public bool activeSelf => m_Active;
-        public bool activeInHierarchy => m_Active && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy);
-        internal GameObject Root => m_Transform.root.gameObject;
+        public Transform transform => ownTransform;
+        public bool activeSelf => isActive;
+        public bool activeInHierarchy => isActive && (ownTransform.parent == null || ownTransform.parent.gameObject.activeInHierarchy);
+        internal GameObject Root => ownTransform.root.gameObject;
         // prefabs and their children are templates outside the scene
         internal bool InScene => !destroyed && !Root.isAssetRoot;
         internal bool Live => InScene && activeInHierarchy;
 
         public void SetActive(bool value)
         {
-            if (m_Active == value) return;
+            if (isActive == value) return;
             bool before = Live;
-            m_Active = value;
+            isActive = value;
             Engine.ActiveChanged(this, before);
         }
 
         internal void Attach(Component c)
         {
-            c.m_GameObject = this;
+            c.holder = this;
             components.Add(c);
         }
 
@@ -92,8 +92,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                foreach (var t in req.types)
+                    if (GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             Serialization.FillDefaults(c);
@@ -109,7 +109,7 @@ namespace UnityEngine
             Descendants(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
         public T GetComponentInParent<T>()
         {
-            for (var t = m_Transform; t != null; t = t.parent)
+            for (var t = ownTransform; t != null; t = t.parent)
                 if (t.gameObject.GetComponent<T>() is T found && found != null) return found;
             return default;
         }
@@ -118,8 +118,8 @@ namespace UnityEngine
         internal IEnumerable<GameObject> Descendants(bool includeInactive = true)
         {
             yield return this;
-            foreach (var child in m_Transform.children.ToArray())
-                if (includeInactive || child.gameObject.m_Active)
+            foreach (var child in ownTransform.children.ToArray())
+                if (includeInactive || child.gameObject.isActive)
                     foreach (var g in child.gameObject.Descendants(includeInactive))
                         yield return g;
         }
@@ -130,30 +130,30 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        internal GameObject m_GameObject;
-        public GameObject gameObject => m_GameObject;
-        public Transform transform => m_GameObject.transform;
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        internal override string GetName() => m_GameObject.name;
-        internal override void SetName(string value) => m_GameObject.name = value;
+        internal GameObject holder;
+        public GameObject gameObject => holder;
+        public Transform transform => holder.transform;
+        public string tag { get => holder.tag; set => holder.tag = value; }
+        internal override string GetName() => holder.name;
+        internal override void SetName(string value) => holder.name = value;
 
-        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+        public T GetComponent<T>() => holder.GetComponent<T>();
+        public T[] GetComponents<T>() => holder.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => holder.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => holder.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => holder.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
     {
-        [SerializeField] internal bool m_Enabled = true;
+        [SerializeField] internal bool isEnabled = true;
         public bool enabled
         {
-            get => m_Enabled;
+            get => isEnabled;
             set
             {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
+                if (isEnabled == value) return;
+                isEnabled = value;
                 Engine.EnabledChanged(this);
             }
         }
@@ -171,29 +171,29 @@ namespace UnityEngine
 
     public class Transform : Component, IEnumerable
     {
-        internal Transform m_Parent;
+        internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
-        Vector3 m_LocalPosition;
-        Quaternion m_LocalRotation = Quaternion.identity;
-        Vector3 m_LocalScale = Vector3.one;
+        Vector3 ownPosition;
+        Quaternion ownRotation = Quaternion.identity;
+        Vector3 ownScale = Vector3.one;
 
         public bool hasChanged { get; set; } = true;
 
-        public Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; hasChanged = true; } }
-        public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = value; hasChanged = true; } }
-        public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
+        public Vector3 localPosition { get => ownPosition; set { ownPosition = value; hasChanged = true; } }
+        public Quaternion localRotation { get => ownRotation; set { ownRotation = value; hasChanged = true; } }
+        public Vector3 localScale { get => ownScale; set { ownScale = value; hasChanged = true; } }
 
         public Vector3 position
         {
-            get => m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
-            set => localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
+            get => parentTransform == null ? ownPosition : parentTransform.TransformPoint(ownPosition);
+            set => localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
         }
         public Quaternion rotation
         {
-            get => m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
-            set => localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
+            get => parentTransform == null ? ownRotation : parentTransform.rotation * ownRotation;
+            set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
-        public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
+        public Vector3 lossyScale => parentTransform == null ? ownScale : Vector3.Scale(parentTransform.lossyScale, ownScale);
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
@@ -201,32 +201,32 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            Vector3 local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
-            return m_Parent == null ? local : m_Parent.TransformPoint(local);
+            Vector3 local = ownPosition + ownRotation * Vector3.Scale(ownScale, p);
+            return parentTransform == null ? local : parentTransform.TransformPoint(local);
         }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
-            Vector3 inParent = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
-            Vector3 v = Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition);
-            return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
+            Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
+            Vector3 v = Quaternion.Inverse(ownRotation) * (inParent - ownPosition);
+            return new Vector3(Div(v.x, ownScale.x), Div(v.y, ownScale.y), Div(v.z, ownScale.z));
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public void Translate(Vector3 translation) => position += rotation * translation;
-        public void Rotate(Vector3 axis, float angle) => localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+        public void Rotate(Vector3 axis, float angle) => localRotation = ownRotation * Quaternion.AngleAxis(angle, axis);
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
 
-        public Transform parent { get => m_Parent; set => SetParent(value, true); }
-        public Transform root => m_Parent == null ? this : m_Parent.root;
+        public Transform parent { get => parentTransform; set => SetParent(value, true); }
+        public Transform root => parentTransform == null ? this : parentTransform.root;
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p == m_Parent) return;
+            if (p == parentTransform) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool before = gameObject.Live;
-            m_Parent?.children.Remove(this);
-            m_Parent = p;
+            parentTransform?.children.Remove(this);
+            parentTransform = p;
             p?.children.Add(this);
             if (worldPositionStays)
             {
@@ -241,12 +241,12 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.children.IndexOf(this);
+        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
-            if (m_Parent == null) return;
-            m_Parent.children.Remove(this);
-            m_Parent.children.Insert(Math.Clamp(index, 0, m_Parent.children.Count), this);
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Insert(Math.Clamp(index, 0, parentTransform.children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -272,9 +272,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type m_Type0, m_Type1;
-        public RequireComponent(Type type) { m_Type0 = type; }
-        public RequireComponent(Type type, Type type2) { m_Type0 = type; m_Type1 = type2; }
+        internal readonly Type[] types;
+        public RequireComponent(Type type) { types = new[] { type }; }
+        public RequireComponent(Type type, Type type2) { types = new[] { type, type2 }; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -11,11 +11,11 @@ namespace UnityEngine
     {
         internal static readonly List<Collider> all = new List<Collider>();
         internal readonly HashSet<Collider> touching = new HashSet<Collider>();
-        [SerializeField] bool m_Enabled = true;
+        [SerializeField] bool isEnabled = true;
         public bool isTrigger;
 
         public Collider() { all.Add(this); }
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool enabled { get => isEnabled; set => isEnabled = value; }
 
         // the local box that the collider occupies
         internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.one);
@@ -78,22 +78,22 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        Vector3 m_Point, m_Normal;
-        float m_Distance;
-        Collider m_Collider;
+        Vector3 hitPoint, hitNormal;
+        float hitDistance;
+        Collider hitCollider;
 
         internal RaycastHit(Vector3 point, Vector3 normal, float distance, Collider collider)
         {
-            m_Point = point;
-            m_Normal = normal;
-            m_Distance = distance;
-            m_Collider = collider;
+            hitPoint = point;
+            hitNormal = normal;
+            hitDistance = distance;
+            hitCollider = collider;
         }
-        public Vector3 point => m_Point;
-        public Vector3 normal => m_Normal;
-        public float distance => m_Distance;
-        public Collider collider => m_Collider;
-        public Transform transform => m_Collider == null ? null : m_Collider.transform;
+        public Vector3 point => hitPoint;
+        public Vector3 normal => hitNormal;
+        public float distance => hitDistance;
+        public Collider collider => hitCollider;
+        public Transform transform => hitCollider == null ? null : hitCollider.transform;
     }
 
     public struct RaycastCommand

@@ -21,7 +21,6 @@ namespace UnityEngine
         public float farClipPlane = 1000;
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
-        float m_Aspect = -1;
 
         public delegate void CameraCallback(Camera cam);
         public static CameraCallback onPostRender;
@@ -40,8 +39,7 @@ namespace UnityEngine
         }
         public float aspect
         {
-            get { var p = pixelRect; return m_Aspect > 0 ? m_Aspect : p.width / p.height; }
-            set => m_Aspect = value;
+            get { var p = pixelRect; return p.width / p.height; }
         }
 
         public void Render() => PostRender();
@@ -79,20 +77,31 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [SerializeField] bool m_Enabled = true;
-        [SerializeField] Material[] m_Materials = new Material[0];
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public Material[] materials { get => m_Materials; set => m_Materials = value; }
+        [SerializeField] bool isEnabled = true;
+        [SerializeField] Material[] materialList = new Material[0];
+        public bool enabled { get => isEnabled; set => isEnabled = value; }
+        public Material[] materials { get => materialList; set => materialList = value; }
         public Material material
         {
             get
             {
-                if (m_Materials.Length == 0) m_Materials = new[] { new Material((Shader)null) };
-                return m_Materials[0];
+                if (materialList.Length == 0) materialList = new[] { new Material((Shader)null) };
+                return materialList[0];
             }
-            set => m_Materials = new[] { value };
+            set => materialList = new[] { value };
         }
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+        public Bounds bounds
+        {
+            get
+            {
+                // a text is as wide as its longest line, about half a unit a character at characterSize 1
+                var mesh = GetComponent<TextMesh>();
+                if (mesh == null) return new Bounds(transform.position, transform.lossyScale);
+                string[] lines = mesh.text.Split('\n');
+                var size = new Vector3(lines.Max(l => l.Length) * 0.5f, lines.Length, 0) * mesh.characterSize;
+                return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
+            }
+        }
         public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
@@ -100,21 +109,21 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        [SerializeField] Vector3[] m_Positions = new Vector3[0];
+        [SerializeField] Vector3[] points = new Vector3[0];
         public float widthMultiplier = 1;
         public float startWidth = 1;
         public float endWidth = 1;
 
         public int positionCount
         {
-            get => m_Positions.Length;
-            set => Array.Resize(ref m_Positions, value);
+            get => points.Length;
+            set => Array.Resize(ref points, value);
         }
-        public void SetPositions(Vector3[] positions) => Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
+        public void SetPositions(Vector3[] positions) => Array.Copy(positions, points, Math.Min(positions.Length, points.Length));
         public int GetPositions(Vector3[] positions)
         {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
+            int n = Math.Min(positions.Length, points.Length);
+            Array.Copy(points, positions, n);
             return n;
         }
     }
@@ -122,6 +131,7 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
+        public float characterSize = 1;
     }
 
     public class MeshFilter : Component
@@ -132,9 +142,9 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
-        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
-        public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
+        Vector3[] vertexList = new Vector3[0], normalList = new Vector3[0];
+        public Vector3[] vertices { get => (Vector3[])vertexList.Clone(); set => vertexList = (Vector3[])value.Clone(); }
+        public Vector3[] normals { get => (Vector3[])normalList.Clone(); set => normalList = (Vector3[])value.Clone(); }
     }
 
     // keeps the values it is given
@@ -274,7 +284,7 @@ namespace UnityEngine
     public enum CursorMode { Auto, ForceSoftware }
     public static class Cursor
     {
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Engine.CursorTexture = texture;
     }
 
     public static class QualitySettings

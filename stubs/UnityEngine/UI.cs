@@ -24,17 +24,17 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        [SerializeField] List<PersistentCall> wired = new List<PersistentCall>();
 
         // what the scene's inspector would wire
         public void AddPersistentListener(Object target, string methodName) =>
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+            wired.Add(new PersistentCall { target = target, methodName = methodName });
         public void AddPersistentListener(Object target, string methodName, object argument) =>
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
+            wired.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
 
         protected void InvokePersistent(object[] eventArgs)
         {
-            foreach (var call in m_PersistentCalls.ToArray())
+            foreach (var call in wired.ToArray())
             {
                 if (call.target == null) continue;
                 var method = call.target.GetType().GetMethods().First(m => m.Name == call.methodName && m.GetParameters().Length <= 1);
@@ -88,65 +88,64 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        [SerializeField] Color m_Color = Color.white;
-        public Color color { get => m_Color; set => m_Color = value; }
+        [SerializeField] Color tint = Color.white;
+        public Color color { get => tint; set => tint = value; }
     }
 
     public class Text : Graphic
     {
-        [SerializeField] string m_Text = "";
-        public string text { get => m_Text; set => m_Text = value; }
+        [SerializeField] string content = "";
+        public string text { get => content; set => content = value; }
     }
 
     public class Image : Graphic
     {
-        [SerializeField] Sprite m_Sprite;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        [SerializeField] Sprite picture;
+        public Sprite sprite { get => picture; set => picture = value; }
     }
 
     public class Selectable : MonoBehaviour
     {
-        [SerializeField] bool m_Interactable = true;
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        [SerializeField] bool isInteractable = true;
+        public bool interactable { get => isInteractable; set => isInteractable = value; }
     }
 
     public class Button : Selectable
     {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick => m_OnClick;
+        [SerializeField] UnityEvent clicked = new UnityEvent();
+        public UnityEvent onClick => clicked;
     }
 
     public class InputField : Selectable
     {
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [SerializeField] string m_Text = "";
-        [SerializeField] Graphic m_Placeholder;
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        public string text { get => m_Text; set => m_Text = value ?? ""; }
-        public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
-        public SubmitEvent onEndEdit => m_OnEndEdit;
+        [Serializable] public class TextEvent : UnityEvent<string> { }
+        [SerializeField] string content = "";
+        [SerializeField] Graphic hint;
+        [SerializeField] TextEvent editEnded = new TextEvent();
+        public string text { get => content; set => content = value ?? ""; }
+        public Graphic placeholder { get => hint; set => hint = value; }
+        public TextEvent onEndEdit => editEnded;
     }
 
     public class Slider : Selectable
     {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        [Serializable] public class ValueEvent : UnityEvent<float> { }
         public float minValue;
         public float maxValue = 1;
         public bool wholeNumbers;
-        [SerializeField] float m_Value;
-        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        public SliderEvent onValueChanged => m_OnValueChanged;
+        [SerializeField] float setting;
+        [SerializeField] ValueEvent changed = new ValueEvent();
+        public ValueEvent onValueChanged => changed;
         public float value
         {
-            get => m_Value;
+            get => setting;
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
                 if (wholeNumbers) v = Mathf.Round(v);
-                if (v == m_Value) return;
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
+                if (v == setting) return;
+                setting = v;
+                changed.Invoke(v);
             }
         }
     }
@@ -160,34 +159,34 @@ namespace UnityEngine.UI
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] int m_Value;
-        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        public List<OptionData> options { get => m_Options; set => m_Options = value; }
-        public DropdownEvent onValueChanged => m_OnValueChanged;
+        [Serializable] public class ChoiceEvent : UnityEvent<int> { }
+        [SerializeField] List<OptionData> choices = new List<OptionData>();
+        [SerializeField] int setting;
+        [SerializeField] ChoiceEvent changed = new ChoiceEvent();
+        public List<OptionData> options { get => choices; set => choices = value; }
+        public ChoiceEvent onValueChanged => changed;
         public int value
         {
-            get => m_Value;
+            get => setting;
             set
             {
-                int v = Math.Max(0, Math.Min(value, m_Options.Count - 1));
-                if (v == m_Value) return;
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
+                int v = Math.Max(0, Math.Min(value, choices.Count - 1));
+                if (v == setting) return;
+                setting = v;
+                changed.Invoke(v);
             }
         }
         public void ClearOptions()
         {
-            m_Options.Clear();
-            m_Value = 0;
+            choices.Clear();
+            setting = 0;
         }
-        public void AddOptions(List<string> options) => m_Options.AddRange(options.Select(o => new OptionData(o)));
+        public void AddOptions(List<string> options) => choices.AddRange(options.Select(o => new OptionData(o)));
     }
 
     public class LayoutElement : MonoBehaviour
     {
-        [SerializeField] float m_PreferredHeight;
-        public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
+        [SerializeField] float preferred;
+        public float preferredHeight { get => preferred; set => preferred = value; }
     }
 }

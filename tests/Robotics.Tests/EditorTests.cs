@@ -46,6 +46,8 @@ namespace Robotics.Tests
             Drag(player, Screen(from), Part(child, "ParentSelector"));
         }
 
+        // the names of the nodes an execution visits, in order
+        static string Order(Player player, string button) => string.Join(",", Regex.Matches(Log(() => player.Run("click " + button)), "Name: (\\w+)").Select(m => m.Groups[1].Value));
         static Vector3 OnLink(Node_Link link) => Screen(link.transform.Find("Link Collider 10").position);
 
         static void Undo(Player player)
@@ -97,7 +99,7 @@ namespace Robotics.Tests
             Assert.Equal(700, Screen(node.transform.position).y, 1);
             string show = player.Run("show");
             Assert.Contains($"mesh {node.name}/TagText: Composite", show);
-            Assert.Contains($"mesh {node.name}/DescriptorText: Sequence: Runs its children in order until one fails", show);
+            Assert.Contains($"mesh {node.name}/DescriptorText: Sequence: Runs \nits children \nin order \nuntil one \nfails", show);
             Assert.Null(GameObject.Find("pnlCreate"));
             var undo = Object.FindObjectOfType<UndoController>();
             Assert.Equal(UndoTypes.Create, ((UndoObject)undo.undoList[0]).eventType);
@@ -245,6 +247,7 @@ namespace Robotics.Tests
             player.Run("click btnCancelOverwrite");
             Assert.Contains("Overwrite cancelled.", player.Run("show"));
             player.Run("type inpConfigName Mission");
+            player.Run("click btnSaveAs");
             player.Run("click btnOverwrite");
             Assert.Contains("has been successfully overwritten", player.Run("show"));
 
@@ -266,6 +269,15 @@ namespace Robotics.Tests
             var loaded = GameObject.Find(bName);
             Assert.Equal(x, loaded.transform.position.x, 2);
             Assert.Same(GameObject.Find(aName).GetComponent<Graph_Node_Game>(), loaded.GetComponent<Graph_Node_Game>().Parent);
+
+            player.Run("click btnSave");
+            player.Run("type inpConfigName Second");
+            player.Run("click btnSaveAs");
+            player.Run("click btnOpenLoad");
+            player.Run("click btnSecondConfig");
+            player.Run("click btnLoad");
+            player.Step(3);
+            Assert.Equal("Sequence,Selector", Order(player, "btnDepthFirst"));
         }
 
         [Fact]
@@ -296,16 +308,15 @@ namespace Robotics.Tests
             Link(player, head, first);
             Link(player, head, second);
 
-            string Order(string button) => string.Join(",", Regex.Matches(Log(() => player.Run("click " + button)), "Name: (\\w+)").Select(m => m.Groups[1].Value));
-            Assert.Equal("Sequence,Hover,Selector", Order("btnDepthFirst"));
-            Assert.Equal("Sequence,Selector,Hover", Order("btnBreadthFirst"));
+            Assert.Equal("Sequence,Hover,Selector", Order(player, "btnDepthFirst"));
+            Assert.Equal("Sequence,Selector,Hover", Order(player, "btnBreadthFirst"));
             Assert.Equal(3, Regex.Matches(Log(() => player.Run("click btnDepthFirst")), "Executed TestAction").Count);
 
             Click(player, new Vector3(300, 900, 0));
             Click(player, OnLink(NodeGraphMaster.Instance.links.Values.Single(l => l.endNode.gameObject == second)));
             player.Run("key Delete");
             player.Run("keyup Delete");
-            Assert.Equal("Sequence,Selector", Order("btnDepthFirst"));
+            Assert.Equal("Sequence,Selector", Order(player, "btnDepthFirst"));
         }
 
         [Fact]

@@ -26,7 +26,13 @@ public class ExploreTask : TaskChain, IFindPathWrapper, ICreatePathWrapper, IMov
         : base(NAME_BASE, priority, GO, _CompletionSuccess, _CompletionFailure) 
     {
         inactiveArrays = new Queue<NativeList<OctreeUtility.ToFind>>();
-        
+    }
+
+    // the steps act on the agent the chain is activated on
+    public override void Activate(GameObject GO, Action<BaseTask> _CompSuccess = null, Action<BaseTask> _CompFail = null)
+    {
+        base.Activate(GO, _CompSuccess, _CompFail);
+
         ftt = new FindTargetTask(this, GetArrFromPool(), GO);
         cpt = new CreatePathTask(this, GO);
         mtt = new MoveToTargetTask(this, GO);

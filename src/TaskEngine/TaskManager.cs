@@ -29,9 +29,8 @@ public class TaskManager : MonoBehaviour, IBaseManager
 
         TaskUtility.InitAgents(comps);
 
-        // the last queued task is handed out first: queue in reverse so agent i gets its own
-        for (int i = comps.Length - 1; i >= 0; i--)
-            TaskUtility.EnqueueTask(new ExploreTask(80, comps[i].gameObject));
+        foreach (var comp in comps)
+            TaskUtility.EnqueueTask(new ExploreTask(80, comp.gameObject));
     }
     public void Destroy()
     {

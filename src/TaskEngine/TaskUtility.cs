@@ -88,6 +88,7 @@ public static class TaskUtility
         var taskComponent = Agents[index];
         if (IsAgentActive(index))
         {
+            AgentToRenderers.Instance.RemoveAgentFromTaskGroup(taskComponent.CurrentTask.Name, index);
             taskComponent.CancelCurrentTask();
         }
 
@@ -106,25 +107,21 @@ public static class TaskUtility
     }
     static void MidCallCleanup()
     {
-        // the last queued task goes to the first idle agent: the freed agents' tasks are queued in reverse
-        var freed = new Stack<BaseTask>();
         while (midCallActions.Count > 0)
         {
             var v = midCallActions.Dequeue();
-            bool free = Agents[v.id].CurrentTask == v.task;
-            if (free)
+            if (Agents[v.id].CurrentTask == v.task)
             {
                 activeAgents.Remove(v.id);
                 idleAgents.Enqueue(v.id);
+                AgentToRenderers.Instance.RemoveAgentFromTaskGroup(v.task.Name, v.id);
             }
             activeTasks.Remove(v.task);
 
             if (!(v.task is ExploreTask)) break;
 
-            var next = new ExploreTask(80, v.task.AttachedGO);
-            if (free) freed.Push(next); else taskQueue.Add(next);
+            taskQueue.Add(new ExploreTask(80, v.task.AttachedGO));
         }
-        while (freed.Count > 0) taskQueue.Add(freed.Pop());
 
         return;
     }

@@ -57,6 +57,23 @@ namespace Robotics.Tests
             Assert.True(Near(MovementUtility.GetPos(0), target, 1.5f), MovementUtility.GetPos(0).ToString());
             Assert.Contains("\"z\":", Get(player, "/Vehicle/Position/XYZ/index=0").body);
             Assert.Equal(422, Post(player, "/Vehicle/Position/XYZ/Single", "{\"Id\":7,\"X\":3,\"Y\":3,\"Z\":8}").status);
+
+            // then it explores on
+            player.Step(500);
+            Assert.False(Near(MovementUtility.GetPos(0), target, 3));
+        }
+
+        [Fact]
+        public void TargetsPostedTogetherAreEachFlownToAndExploredOnFrom()
+        {
+            var player = Simulation(2, 30);
+            Vector3 near = new Vector3(0, 3, -6), far = new Vector3(3, 3, 8);
+            Post(player, "/Vehicle/Position/XYZ/Multi", "{\"positions\":[{\"Id\":0,\"X\":0,\"Y\":3,\"Z\":-6},{\"Id\":1,\"X\":3,\"Y\":3,\"Z\":8}]}");
+            for (int i = 0; i < 1500 && !Near(MovementUtility.GetPos(1), far, 1.5f); i++) player.Step();
+            Assert.True(Near(MovementUtility.GetPos(1), far, 1.5f), MovementUtility.GetPos(1).ToString());
+            player.Step(500);
+            Assert.False(Near(MovementUtility.GetPos(0), near, 3));
+            Assert.False(Near(MovementUtility.GetPos(1), far, 3));
         }
     }
 }

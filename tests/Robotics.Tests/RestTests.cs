@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using JobMovement;
@@ -47,13 +48,19 @@ namespace Robotics.Tests
         {
             GPSUtility.Init(new GPSUtility.LatLongAltData(40, -86, 180));
             var player = Frozen(new Vector3(10, 2, -20), new Vector3(0, 5, 0));
-            var expected = GPSUtility.XYZToLatLongAlt(new Vector3(10, 2, -20), GPSUtility.Origin);
-            var data = Json(Get(player, "/Vehicle/Position/LLA/index=0").body).GetProperty("data");
-            Assert.Equal(expected.lat, data.GetProperty("lat").GetSingle());
-            Assert.Equal(expected.lon, data.GetProperty("lon").GetSingle());
-            Assert.Equal(182, data.GetProperty("alt").GetSingle());
+            // x = z = 0 is the origin, the altitude the origin's and the height
+            var data = Json(Get(player, "/Vehicle/Position/LLA/index=1").body).GetProperty("data");
+            Assert.Equal(40, data.GetProperty("lat").GetSingle());
+            Assert.Equal(-86, data.GetProperty("lon").GetSingle());
+            Assert.Equal(185, data.GetProperty("alt").GetSingle());
             Assert.Equal(2, Json(Get(player, "/Vehicle/Position/LLA/startIndex=0&endIndex=1").body).GetArrayLength());
             Assert.Equal(2, Json(Get(player, "/Vehicle/Position/LLA/All").body).GetArrayLength());
+
+            // what a vehicle reads, posted back, is where it is
+            string read = Json(Get(player, "/Vehicle/Position/LLA/index=0").body).GetProperty("data").GetRawText();
+            var target = Json(Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":0,\"Data\":" + read + "}").body);
+            var at = new Vector3(target.GetProperty("x").GetSingle(), target.GetProperty("y").GetSingle(), target.GetProperty("z").GetSingle());
+            Assert.True(Near(at, new Vector3(10, 2, -20), 0.5f), at.ToString());
         }
 
         [Fact]
@@ -87,10 +94,13 @@ namespace Robotics.Tests
             var player = Frozen(new Vector3(30, 4, -30), new Vector3(0, 4, -5));
             var (status, body) = Get(player, "/Vehicle/Lidar/id=1&rays=36&range=50");
             Assert.Equal(200, status);
-            var distances = Json(body).EnumerateArray().Select(d => d.ValueKind == JsonValueKind.Number ? d.GetSingle() : float.NaN).ToArray();
+            var distances = Json(body).EnumerateArray().Select(d => d.ValueKind == JsonValueKind.Number ? d.GetSingle() : float.Parse(d.GetString(), CultureInfo.InvariantCulture)).ToArray();
             Assert.Equal(36, distances.Length);
             // ray 9 points along +z, at the wall 4 m away
             Assert.Equal(4, distances[9], 3);
+            // a miss reads Infinity, and a hit beside it its own distance
+            Assert.Contains(Enumerable.Range(1, 35), i => float.IsPositiveInfinity(distances[i - 1]) && float.IsFinite(distances[i]));
+            Assert.DoesNotContain(distances, float.IsNaN);
             Assert.Equal(18, Json(Get(player, "/Vehicle/Lidar/id=1&rays=18&range=50").body).GetArrayLength());
         }
 

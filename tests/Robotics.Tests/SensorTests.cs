@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using PointCloud;
@@ -21,9 +22,10 @@ namespace Robotics.Tests
             Assert.Same(capture.rts[2], capture.cams[2].targetTexture);
             Assert.Equal(1, capture.cams[1].transform.forward.x, 3);
 
-            // 2 Hz for two seconds; the bus lists the sensor twice, as its own component and among its children
-            int reports = Regex.Matches(log, "CaptureLidar:" + capture.id + " sending message").Count;
-            Assert.InRange(reports, 6, 10);
+            // 2 Hz for two seconds, one report a period
+            var reports = Regex.Matches(log, "CaptureLidar:" + capture.id + " sending message. TS: (.*)").Select(m => m.Groups[1].Value).ToList();
+            Assert.InRange(reports.Count, 3, 4);
+            Assert.Equal(reports.Count, reports.Distinct().Count());
 
             var lidars = (IDictionary)typeof(LidarVisualizer).GetField("lidarsDict", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LidarVisualizer.Instance);
             Assert.Same(capture, lidars[capture.id]);

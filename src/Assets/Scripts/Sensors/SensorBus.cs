@@ -13,7 +13,6 @@ public class SensorBus : MonoBehaviour
     void Start()
     {
         sensors = new List<BaseSensor>();
-        sensors.AddRange(GetComponents<BaseSensor>());
         sensors.AddRange(GetComponentsInChildren<BaseSensor>());
         foreach(var s in sensors)
         {

@@ -58,8 +58,6 @@ public struct CreatePathTask : ITask, ITaskStruct
         }
 
         parentTask = t;
-        
-        jpsComponent.PathFoundEvent += PathTrigger;
     }
 
     /// <summary>
@@ -70,6 +68,7 @@ public struct CreatePathTask : ITask, ITaskStruct
         Vector3 pos = pathComponent.pos;
         Vector3 end = prevData.point;
 
+        jpsComponent.PathFoundEvent += PathTrigger;
         jpsComponent.FindPath(ref pos, ref end);
     }
 
@@ -80,6 +79,7 @@ public struct CreatePathTask : ITask, ITaskStruct
     public void StartPathFinding(ref Vector3 end)
     {
         Vector3 pos = pathComponent.pos;
+        jpsComponent.PathFoundEvent += PathTrigger;
         jpsComponent.FindPath(ref pos, ref end);
     }
 

@@ -117,7 +117,7 @@ public static class GPSUtility
 		// lon is x and an alt is y
 		Vector3 pos = new Vector3()
 		{
-			x = (data.lon - _origin.lon) * Mathf.Sin(_origin.lat) * LonXYZScaleFactor,
+			x = (data.lon - _origin.lon) * Mathf.Cos(_origin.lat) * LonXYZScaleFactor,
 			z =  (data.lat - _origin.lat) * LatXYZScaleFactor,
 			y = data.alt - _origin.alt
 		};

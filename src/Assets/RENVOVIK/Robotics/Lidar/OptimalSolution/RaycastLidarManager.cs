@@ -100,7 +100,11 @@ public class RaycastLidarManager : MonoBehaviour, IBaseManager
             float inter;
             if (min + 1 < offset + range)
             {
-                inter = Mathf.Lerp(hitDist[min], hitDist[min + 1], pct);
+                // a miss is +Infinity, which a lerp turns into NaN: next to one the nearer sample stands
+                if (float.IsInfinity(hitDist[min]) || float.IsInfinity(hitDist[min + 1]))
+                    inter = pct < 0.5f ? hitDist[min] : hitDist[min + 1];
+                else
+                    inter = Mathf.Lerp(hitDist[min], hitDist[min + 1], pct);
             }
             else
             {

@@ -28,7 +28,7 @@ public class LidarVisualizer : MonoBehaviour
 
     void Awake()
     {
-        Instance = Instance ?? this;
+        if (Instance == null) Instance = this;
 
         lidarsDict = new Dictionary<int, CaptureLidar>();
         Camera.onPostRender += RenderPoints;

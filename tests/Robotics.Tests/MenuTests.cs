@@ -38,7 +38,9 @@ namespace Robotics.Tests
             player.Step(10);
             player.Run("keyup W");
             Assert.True(rig.position.z > start.z + 1);
-            Assert.Contains("fps", player.Run("show"));
+            // the player steps at 20 ms a frame
+            player.Step(100);
+            Assert.Contains("gui 20.0 ms (50 fps)", player.Run("show"));
 
             player.Run("key P");
             player.Run("keyup P");

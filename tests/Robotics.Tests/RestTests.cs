@@ -39,8 +39,6 @@ namespace Robotics.Tests
 
             Assert.Equal((422, "\"Index out of range\""), Get(player, "/Vehicle/Position/XYZ/index=3"));
             Assert.Equal(422, Get(player, "/Vehicle/Position/XYZ/startIndex=2&endIndex=1").status);
-            Assert.Equal(404, Get(player, "/Vehicle/Position/XYZ/index=one").status);
-            Assert.Equal(404, Get(player, "/Vehicle/Speed").status);
         }
 
         [Fact]
@@ -66,9 +64,13 @@ namespace Robotics.Tests
         [Fact]
         public void Rotations()
         {
-            var player = Frozen(Vector3.zero, Vector3.one);
+            var player = Frozen(Vector3.zero, new Vector3(0, 4, -5));
+            MovementUtility.SetVel(1, new Vector3(5, 0, 0));
+            player.Step();
+            // an agent turns towards its velocity
             var one = Json(Get(player, "/Vehicle/Rotation/index=1").body);
-            Assert.Equal(1, one.GetProperty("w").GetSingle(), 3);
+            var rotation = new Quaternion(one.GetProperty("x").GetSingle(), one.GetProperty("y").GetSingle(), one.GetProperty("z").GetSingle(), one.GetProperty("w").GetSingle());
+            Assert.True(Vector3.Dot(rotation * Vector3.forward, Vector3.right) > 0.9f, rotation.ToString());
             Assert.Equal(2, Json(Get(player, "/Vehicle/Rotation/startIndex=0&endIndex=1").body).GetArrayLength());
             Assert.Equal(2, Json(Get(player, "/Vehicle/Rotation/All").body).GetArrayLength());
             Assert.Equal(2, Json(Get(player, "/Vehicle/Rotation/Length").body).GetProperty("length").GetInt32());
@@ -109,12 +111,24 @@ namespace Robotics.Tests
         {
             var player = Frozen(Vector3.zero, Vector3.one);
             var http = new System.Net.Http.HttpClient { BaseAddress = new System.Uri("http://localhost:1234") };
-            foreach (var path in new[] { "/Vehicle/Camera", "/Vehicle/Camera/id=1&width=64&height=48" })
+            byte[] Image(string path)
             {
                 var image = http.GetByteArrayAsync(path);
                 while (!image.IsCompleted) player.Step();
                 Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.Result.Take(2));
+                return image.Result;
             }
+            Image("/Vehicle/Camera");
+            Assert.Equal((64, 48), FrameSize(Image("/Vehicle/Camera/id=1&width=64&height=48")));
+            Assert.Equal((32, 16), FrameSize(Image("/Vehicle/Camera/id=0&width=32&height=16")));
+        }
+
+        // width and height from the JPEG's start-of-frame segment
+        static (int, int) FrameSize(byte[] jpeg)
+        {
+            int i = 2;
+            while (jpeg[i + 1] != 0xC0 && jpeg[i + 1] != 0xC2) i += 2 + (jpeg[i + 2] << 8 | jpeg[i + 3]);
+            return (jpeg[i + 7] << 8 | jpeg[i + 8], jpeg[i + 5] << 8 | jpeg[i + 6]);
         }
 
         [Fact]

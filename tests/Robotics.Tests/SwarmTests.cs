@@ -13,7 +13,7 @@ namespace Robotics.Tests
         [Fact]
         public void ManagersRunInPriorityOrderAndMotionIntegratesUnderTheSpeedLimit()
         {
-            var player = Simulation(3);
+            var player = Frozen(new Vector3(0, 4, -10), new Vector3(5, 4, -10), new Vector3(-5, 4, -10));
             var managers = (IBaseManager[])typeof(ManagerManager).GetField("managers", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(Object.FindObjectOfType<ManagerManager>());
             Assert.Equal(managers.OrderBy(m => m.Priority), managers);
@@ -29,6 +29,14 @@ namespace Robotics.Tests
             Assert.True(MovementUtility.GetPos(1).y > height + 2);
             Assert.True(MovementUtility.GetVel(1).magnitude <= 8.001f);
             Assert.Equal(MovementUtility.GetPos(1), agent.transform.position);
+
+            // with no acceleration applied, drag slows it frame by frame
+            for (int i = 0; i < 3; i++)
+            {
+                float speed = MovementUtility.GetVel(1).magnitude;
+                player.Step();
+                Assert.True(MovementUtility.GetVel(1).magnitude < speed);
+            }
         }
 
         [Fact]

@@ -55,8 +55,7 @@ namespace Robotics.Tests
             for (int i = 0; i < 1500 && !Near(MovementUtility.GetPos(0), target, 1); i++) player.Step();
             player.Step(20);
             Assert.True(Near(MovementUtility.GetPos(0), target, 1.5f), MovementUtility.GetPos(0).ToString());
-            var answered = System.Text.Json.JsonDocument.Parse(Get(player, "/Vehicle/Position/XYZ/index=0").body).RootElement;
-            var at = new Vector3(answered.GetProperty("x").GetSingle(), answered.GetProperty("y").GetSingle(), answered.GetProperty("z").GetSingle());
+            var at = Position(Json(Get(player, "/Vehicle/Position/XYZ/index=0").body));
             Assert.True(Near(at, MovementUtility.GetPos(0), 0.5f), at.ToString());
             Assert.Equal(422, Post(player, "/Vehicle/Position/XYZ/Single", "{\"Id\":7,\"X\":3,\"Y\":3,\"Z\":8}").status);
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json;
 using System.Threading.Tasks;
 using RoboticsPlayer;
 using UnityEngine;
@@ -106,6 +107,12 @@ namespace Robotics.Tests
 
         public static (int status, string body) Get(Player player, string path) => Request(player, HttpMethod.Get, path);
         public static (int status, string body) Post(Player player, string path, string json) => Request(player, HttpMethod.Post, path, json);
+
+        public static JsonElement Json(string body) => JsonDocument.Parse(body).RootElement;
+
+        // a position the API answered: {"x":..,"y":..,"z":..}
+        public static Vector3 Position(JsonElement json) =>
+            new Vector3(json.GetProperty("x").GetSingle(), json.GetProperty("y").GetSingle(), json.GetProperty("z").GetSingle());
 
         public static bool Near(Vector3 a, Vector3 b, float distance) => Vector3.Distance(a, b) <= distance;
     }

@@ -12,8 +12,6 @@ namespace Robotics.Tests
     // S4 REST reads, S5 REST commands, S6 lidar, S7 cameras, S8 neighbours: one test per route family
     public class RestTests
     {
-        static JsonElement Json(string body) => JsonDocument.Parse(body).RootElement;
-
         [Fact]
         public void IndexPageAndObstacleBounds()
         {
@@ -56,8 +54,7 @@ namespace Robotics.Tests
 
             // what a vehicle reads, posted back, is where it is
             string read = Json(Get(player, "/Vehicle/Position/LLA/index=0").body).GetProperty("data").GetRawText();
-            var target = Json(Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":0,\"Data\":" + read + "}").body);
-            var at = new Vector3(target.GetProperty("x").GetSingle(), target.GetProperty("y").GetSingle(), target.GetProperty("z").GetSingle());
+            var at = Position(Json(Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":0,\"Data\":" + read + "}").body));
             Assert.True(Near(at, new Vector3(10, 2, -20), 0.5f), at.ToString());
         }
 

@@ -111,6 +111,13 @@ public class UndoController : MonoBehaviour
                 singleNode.transform.position = previousPos; //reverse the position back
                 singleNode.transform.Find("Body").gameObject.GetComponent<NodeBody>().GetLinks();
                 singleNode.transform.Find("Body").gameObject.GetComponent<NodeBody>().MoveLinks();
+                foreach (Node_Link link in FindObjectsOfType<Node_Link>()) //reset the colliders of the moved links, as NodeBody does after a drag
+                {
+                    if (link.startNode.gameObject == singleNode || link.endNode.gameObject == singleNode)
+                    {
+                        link.SetupColliders();
+                    }
+                }
 
                 break;
             case UndoTypes.MoveGroup:// If a groups of nodes is moved. Move the group back to its original position
@@ -133,6 +140,13 @@ public class UndoController : MonoBehaviour
                     NodeBody body = gameObject.transform.Find("Body").gameObject.GetComponent<NodeBody>();
                     body.GetLinks();
                     body.MoveLinks();
+                }
+                foreach (Node_Link link in FindObjectsOfType<Node_Link>()) //reset the colliders of the moved links, as MoveGizmo does after a group move
+                {
+                    if (link.startNode.transform.parent == groupRoot.transform || link.endNode.transform.parent == groupRoot.transform)
+                    {
+                        link.SetupColliders();
+                    }
                 }
                 groupRoot.GetComponent<MultiSelectActions>().PositionGizmo();
                 break;

@@ -317,6 +317,14 @@ namespace Robotics.Tests
             player.Run("key Delete");
             player.Run("keyup Delete");
             Assert.Equal("Sequence,Selector", Order(player, "btnDepthFirst"));
+
+            // a chain of three whose head is deleted runs from the next node
+            Link(player, first, second);
+            Click(player, new Vector3(300, 900, 0));
+            Click(player, Part(head, "Body"));
+            player.Run("key Delete");
+            player.Run("keyup Delete");
+            Assert.Equal("Selector,Hover", Order(player, "btnDepthFirst"));
         }
 
         [Fact]

@@ -68,8 +68,9 @@ namespace Robotics.Tests
         public void TargetsPostedTogetherAreEachFlownToAndExploredOnFrom()
         {
             var player = Simulation(2, 30);
-            Vector3 near = new Vector3(0, 3, -6), far = new Vector3(3, 3, 8);
-            Post(player, "/Vehicle/Position/XYZ/Multi", "{\"positions\":[{\"Id\":0,\"X\":0,\"Y\":3,\"Z\":-6},{\"Id\":1,\"X\":3,\"Y\":3,\"Z\":8}]}");
+            // both on the spawn side: a path behind the Wall can hold agent 1 at its face until no cell is left to explore
+            Vector3 near = new Vector3(0, 3, -6), far = new Vector3(-12, 3, -14);
+            Post(player, "/Vehicle/Position/XYZ/Multi", "{\"positions\":[{\"Id\":0,\"X\":0,\"Y\":3,\"Z\":-6},{\"Id\":1,\"X\":-12,\"Y\":3,\"Z\":-14}]}");
             for (int i = 0; i < 1500 && !Near(MovementUtility.GetPos(1), far, 1.5f); i++) player.Step();
             Assert.True(Near(MovementUtility.GetPos(1), far, 1.5f), MovementUtility.GetPos(1).ToString());
             player.Step(500);

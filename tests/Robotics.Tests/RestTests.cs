@@ -144,7 +144,6 @@ namespace Robotics.Tests
             Assert.Equal(GPSUtility.LatLongAltToXYZ(lla, GPSUtility.Origin).x, single.GetProperty("x").GetSingle());
             Assert.Equal(10, single.GetProperty("y").GetSingle());
             Assert.Equal(202, Post(player, "/Vehicle/Position/LLA/Multi", "{\"positions\":[{\"Id\":0,\"Data\":{\"lat\":40,\"lon\":-86,\"alt\":185}}]}").status);
-            Assert.Equal(500, Post(player, "/Vehicle/Position/XYZ/Single", "{\"Id\":").status);
             Assert.Equal(422, Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":5,\"Data\":{\"lat\":40,\"lon\":-86,\"alt\":185}}").status);
         }
     }

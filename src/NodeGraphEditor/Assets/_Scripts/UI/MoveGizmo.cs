@@ -31,13 +31,7 @@ public class MoveGizmo : MonoBehaviour
 
     void OnMouseUp()
     {
-        foreach (NodeGraph.Node_Link link in FindObjectsOfType<NodeGraph.Node_Link>())
-        {
-            if (link.startNode.transform.parent == mulstiselectParent.transform || link.endNode.transform.parent == mulstiselectParent.transform)
-            {
-                link.SetupColliders();      //reset the colliders of the moved links, as NodeBody does after a single drag
-            }
-        }
+        mulstiselectParent.GetComponent<MultiSelectActions>().SetupLinkColliders();
         if (Vector3.Distance(mulstiselectParent.transform.position,previousPosition) > 0.5) //Threshold for moving node
         {
             //Begin UserUndo tests

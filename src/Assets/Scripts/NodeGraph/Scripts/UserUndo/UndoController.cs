@@ -141,13 +141,7 @@ public class UndoController : MonoBehaviour
                     body.GetLinks();
                     body.MoveLinks();
                 }
-                foreach (Node_Link link in FindObjectsOfType<Node_Link>()) //reset the colliders of the moved links, as MoveGizmo does after a group move
-                {
-                    if (link.startNode.transform.parent == groupRoot.transform || link.endNode.transform.parent == groupRoot.transform)
-                    {
-                        link.SetupColliders();
-                    }
-                }
+                groupRoot.GetComponent<MultiSelectActions>().SetupLinkColliders();
                 groupRoot.GetComponent<MultiSelectActions>().PositionGizmo();
                 break;
             case UndoTypes.Delete:

@@ -84,6 +84,13 @@ namespace NodeGraph {
             }
         }
 
+        // Rebuilds the colliders of the links this node controls along their drawn lines
+        public void SetupLinkColliders() {
+            foreach(Node_Link nl in links) {
+                nl.SetupColliders();
+            }
+        }
+
         protected override void OnMouseDown() {
 			base.OnMouseDown();
 			previousNodePosition = transform.parent.position;
@@ -92,9 +99,7 @@ namespace NodeGraph {
 		protected override void OnMouseUp() {
 			base.OnMouseUp();
             // Reset collider positions when we let go
-            foreach(Node_Link nl in links) {
-                nl.SetupColliders();
-            }
+            SetupLinkColliders();
 
 			if (Vector3.Distance(transform.parent.position, previousNodePosition) > 0.5f) {
 				// Push single move event

@@ -31,7 +31,14 @@ public class MoveGizmo : MonoBehaviour
 
     void OnMouseUp()
     {
-        mulstiselectParent.GetComponent<MultiSelectActions>().SetupLinkColliders();
+        //reset the colliders of the moved links, as NodeBody does after a drag
+        foreach (Transform child in mulstiselectParent.transform)
+        {
+            if (child.Find("Body") != null)
+            {
+                (child.Find("Body")).GetComponent<NodeGraph.NodeBody>().SetupLinkColliders();
+            }
+        }
         if (Vector3.Distance(mulstiselectParent.transform.position,previousPosition) > 0.5) //Threshold for moving node
         {
             //Begin UserUndo tests

@@ -36,17 +36,6 @@ public class MultiSelectActions : MonoBehaviour
         moveGizmo.transform.position = CalculateCenterPointOfSelectedNodes();
     }
 
-    public void SetupLinkColliders()    //resets the colliders of the links of the grouped nodes after the group moved, as NodeBody does after a single drag
-    {
-        foreach (NodeGraph.Node_Link link in FindObjectsOfType<NodeGraph.Node_Link>())
-        {
-            if (link.startNode.transform.parent == transform || link.endNode.transform.parent == transform)
-            {
-                link.SetupColliders();
-            }
-        }
-    }
-
     Vector3 CalculateCenterPointOfSelectedNodes()
     {
         Vector3 centerPoint = new Vector3(0f, 0f, 0f);

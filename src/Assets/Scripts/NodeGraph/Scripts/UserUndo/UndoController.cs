@@ -111,13 +111,7 @@ public class UndoController : MonoBehaviour
                 singleNode.transform.position = previousPos; //reverse the position back
                 singleNode.transform.Find("Body").gameObject.GetComponent<NodeBody>().GetLinks();
                 singleNode.transform.Find("Body").gameObject.GetComponent<NodeBody>().MoveLinks();
-                foreach (Node_Link link in FindObjectsOfType<Node_Link>()) //reset the colliders of the moved links, as NodeBody does after a drag
-                {
-                    if (link.startNode.gameObject == singleNode || link.endNode.gameObject == singleNode)
-                    {
-                        link.SetupColliders();
-                    }
-                }
+                singleNode.transform.Find("Body").gameObject.GetComponent<NodeBody>().SetupLinkColliders();
 
                 break;
             case UndoTypes.MoveGroup:// If a groups of nodes is moved. Move the group back to its original position
@@ -140,8 +134,8 @@ public class UndoController : MonoBehaviour
                     NodeBody body = gameObject.transform.Find("Body").gameObject.GetComponent<NodeBody>();
                     body.GetLinks();
                     body.MoveLinks();
+                    body.SetupLinkColliders();
                 }
-                groupRoot.GetComponent<MultiSelectActions>().SetupLinkColliders();
                 groupRoot.GetComponent<MultiSelectActions>().PositionGizmo();
                 break;
             case UndoTypes.Delete:

@@ -38,7 +38,7 @@ public class ConfigButtonController : MonoBehaviour
         if (Directory.Exists(jpath))
         {
             var newnames = Directory.GetFiles(jpath);
-            var orderedList = newnames.Cast<string>().Where(s => s.Contains(".meta") == false).OrderBy(s => s).ToList();
+            var orderedList = newnames.Cast<string>().Where(s => s.Contains(".meta") == false && s.EndsWith(".json")).OrderBy(s => s).ToList();
             foreach (string name in orderedList) //Creates a button for each config whose name is not yet in the dictionary
             {
                 string extractedName = ExtractConfigName(name);

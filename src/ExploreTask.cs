@@ -89,6 +89,8 @@ public class ExploreTask : TaskChain, IFindPathWrapper, ICreatePathWrapper, IMov
     {
         if (disposed) return;
 
+        while (inactiveArrays.Count > 0)
+            inactiveArrays.Dequeue().Dispose();
         base.Dispose();
     }
 }

@@ -102,6 +102,6 @@ public class ManagerManager : MonoBehaviour
 
     public void OnApplicationQuit()
     {
-        OnDisable();
+        enabled = false;
     }
 }

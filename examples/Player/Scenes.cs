@@ -320,8 +320,9 @@ namespace RoboticsPlayer
                 c.debugLog = true;
             });
             var clouds = Go("PointClouds");
-            clouds.Add<PointCloudManager_PerFrame>(p => p.RenderMat = Material());
-            clouds.Add<PointCloudManager_Persistent>(p => p.RenderMat = Material());
+            var clearShader = Engine.Asset<ComputeShader>();
+            clouds.Add<PointCloudManager_PerFrame>(p => { p.RenderMat = Material(); Set(p, "clearShader", clearShader); });
+            clouds.Add<PointCloudManager_Persistent>(p => { p.RenderMat = Material(); Set(p, "clearShader", clearShader); });
         }
 
         // the node-graph editor

@@ -103,6 +103,7 @@ namespace JobMovement
         {
             entities = _entities;
             int count = entities.Length;
+            disposed = false;
 
             rotData = new NativeList<Quaternion>(count, Allocator.Persistent);
             posData = new NativeList<Vector3>(count, Allocator.Persistent);
@@ -155,6 +156,9 @@ namespace JobMovement
             iterators.Dispose();
             waitData.Dispose();
             xforms.Dispose();
+            foreach (var path in paths)
+                path.Dispose();
+            paths.Dispose();
         }
     }
 }

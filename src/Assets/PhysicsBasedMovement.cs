@@ -6,7 +6,7 @@ public class PhysicsBasedMovement : MonoBehaviour
 {
     Rigidbody rb;
 
-    private Transform[] rotors;
+    [SerializeField] private Transform[] rotors;
 
     private int id = -1;
     public int ID => id;

@@ -102,6 +102,8 @@ namespace FlexibleNativeTypes
         }
 
         public void Clear() => count[0] = 0;
+
+        public void Dispose() { }
     }
 
     public static class UnsafeUtility2

@@ -14,6 +14,7 @@ public class GlobalStatusUpdate : MonoBehaviour
         public void SetMessage(string message) {
                 gameObject.GetComponent<Text>().text = message;
                 gameObject.SetActive(true);
+                StopAllCoroutines();
                 StartCoroutine(FadeMessage());
         }
 

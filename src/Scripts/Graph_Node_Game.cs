@@ -97,7 +97,7 @@ namespace NodeGraph
         {
             foreach (Transform p in this.transform)
             {
-                yield return p as IGraph_Node;
+                yield return p.GetComponent<IGraph_Node>();
             }
         }
 

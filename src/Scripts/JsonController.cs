@@ -215,7 +215,7 @@ public class JsonController : MonoBehaviour
                                 nodeConfiguration.nodeName = nodeData.localNodeData.nodeName;
                                 nodeConfiguration.nodeGameObjectName = node.name;
                                 nodeConfiguration.nodeTag = nodeData.localNodeData.nodeTag;
-                                nodeConfiguration.nodePosition = node.transform.position.ToString();
+                                nodeConfiguration.nodePosition = node.transform.position.ToString("F5");
                                 string nodeJsonText = JsonUtility.ToJson(nodeConfiguration);
                                 nodeArrayList.Add(nodeJsonText);
                         }

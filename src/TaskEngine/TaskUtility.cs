@@ -57,6 +57,7 @@ public static class TaskUtility
 
         taskQueue = new SortedSet<BaseTask>(new TaskComparer());
         midCallActions = new Queue<TaskWrapper>();
+        disposed = false;
     }
     public static void InitAgents(TaskComponent[] _Agents)
     {
@@ -93,6 +94,7 @@ public static class TaskUtility
         }
 
         taskComponent.AssignTask(task);
+        idleAgents = new Queue<int>(idleAgents.Where(id => id != index));
 
 
         activeAgents.Add(index);
@@ -118,7 +120,7 @@ public static class TaskUtility
             }
             activeTasks.Remove(v.task);
 
-            if (!(v.task is ExploreTask)) break;
+            if (!(v.task is ExploreTask)) continue;
 
             taskQueue.Add(new ExploreTask(80, v.task.AttachedGO));
         }

@@ -460,8 +460,9 @@ namespace UnityEngine
             return c;
         }
 
+        // every one of the owner's coroutines when routine is null
         internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine) =>
-            coroutines.RemoveAll(c => c.owner == owner && c.root == routine);
+            coroutines.RemoveAll(c => c.owner == owner && (routine == null || c.root == routine));
 
         static void Advance(Coroutine c)
         {

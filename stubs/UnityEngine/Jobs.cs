@@ -90,6 +90,7 @@ namespace Unity.Collections
         public NativeArray(T[] array, Allocator allocator) : this(array.Length, allocator) => Array.Copy(array, items, array.Length);
 
         public int Length => items.Length;
+        public bool IsCreated => items != null;
         public T this[int index] { get => items[index]; set => items[index] = value; }
         public T[] ToArray() => (T[])items.Clone();
         public void Dispose() { }

@@ -85,9 +85,12 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => Format(x, y, z);
+        public string ToString(string format) => FormatWith(format, x, y, z);
 
-        internal static string Format(params float[] values) =>
-            "(" + string.Join(", ", Array.ConvertAll(values, v => v.ToString("F2", CultureInfo.InvariantCulture))) + ")";
+        internal static string Format(params float[] values) => FormatWith("F2", values);
+
+        static string FormatWith(string format, params float[] values) =>
+            "(" + string.Join(", ", Array.ConvertAll(values, v => v.ToString(format, CultureInfo.InvariantCulture))) + ")";
     }
 
     public struct Vector4

@@ -234,6 +234,8 @@ namespace UnityEngine
         public Texture2D(int width, int height) => Allocate(width, height);
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) => Allocate(width, height);
         public IntPtr GetNativeTexturePtr() => Marshal.UnsafeAddrOfPinnedArrayElement(pixels, 0);
+        // the pixel buffer itself, as bytes
+        public NativeArray<T> GetRawTextureData<T>() where T : struct => new NativeArray<T> { items = (T[])(object)pixels };
         public void LoadRawTextureData(NativeArray<byte> data) => Array.Copy(data.ToArray(), pixels, Math.Min(data.Length, pixels.Length));
         public void Apply() { }
         public byte[] EncodeToJPG()

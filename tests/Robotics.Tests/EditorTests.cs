@@ -117,6 +117,17 @@ namespace Robotics.Tests
             Assert.Same(a.GetComponent<Graph_Node_Game>(), link.startNode);
             Assert.Same(a.GetComponent<Graph_Node_Game>(), b.GetComponent<Graph_Node_Game>().Parent);
             Assert.Equal("Link", link.tag);
+            // hovering the link widens it, leaving narrows it back
+            var line = link.GetComponent<LineRenderer>();
+            float width = line.widthMultiplier;
+            player.Run("mouse 300 900");
+            player.Step(10);
+            Mouse(player, OnLink(link));
+            player.Step(10);
+            Assert.Equal(width * link.mouseScaleAmount, line.widthMultiplier, 4);
+            player.Run("mouse 300 900");
+            player.Step(20);
+            Assert.Equal(width, line.widthMultiplier, 4);
 
             Link(player, a, b);
             Drag(player, Part(b, "ChildSelector"), Part(b, "ParentSelector"));
@@ -133,9 +144,25 @@ namespace Robotics.Tests
             var player = Scene("NodeGraph");
             var a = Create(player, 700, 700, "Composite", "Sequence");
             var b = Create(player, 1100, 700, "Composite", "Selector");
+            // a hovered part grows, and shrinks back when the pointer leaves
+            var body = a.transform.Find("Body");
+            Mouse(player, Part(a, "Body"));
+            player.Step(10);
+            Assert.Equal(1.1f, body.localScale.x, 3);
+            player.Run("mouse 300 900");
+            player.Step(20);
+            Assert.Equal(1f, body.localScale.x, 3);
+
             Click(player, Part(a, "Body"));
             Assert.True(Selected(a));
             Assert.Same(Object.FindObjectOfType<MaterialChange>().selectedMaterials[0], a.transform.GetChild(0).GetComponent<MeshRenderer>().materials[0]);
+            // a deselected node's outline stops pulsing: its colours no longer swap
+            var change = Object.FindObjectOfType<MaterialChange>();
+            Click(player, new Vector3(300, 900, 0));
+            Vector4 color = change.color1;
+            player.Step(300);
+            Assert.Equal(color, change.color1);
+            Click(player, Part(a, "Body"));
 
             player.Run("key LeftShift");
             Click(player, Part(b, "Body"));
@@ -196,6 +223,10 @@ namespace Robotics.Tests
             var b = Create(player, 800, 350, "Composite", "Selector");
             Link(player, a, b);
             string name = a.name, linkName = NodeGraphMaster.Instance.links.Values.Single().name;
+            Click(player, Part(a, "Body"));
+            Click(player, OnLink(NodeGraphMaster.Instance.links.Values.Single()));
+            Assert.False(Selected(a));
+            Assert.Same(NodeGraphMaster.Instance.transform, a.transform.parent);
             Click(player, new Vector3(300, 900, 0));
             Click(player, OnLink(NodeGraphMaster.Instance.links.Values.Single()));
             Click(player, new Vector3(300, 900, 0));
@@ -212,6 +243,7 @@ namespace Robotics.Tests
             Assert.DoesNotContain("Exception", Log(() => { Undo(player); Undo(player); Undo(player); }));
             Assert.True(Selected(GameObject.Find(linkName)));
 
+            Click(player, OnLink(GameObject.Find(linkName).GetComponent<Node_Link>()));
             player.Run("click btnClearAll");
             Assert.Empty(Object.FindObjectsOfType<NodeData>());
             Undo(player);
@@ -261,10 +293,14 @@ namespace Robotics.Tests
 
             string aName = a.name, bName = b.name;
             player.Run("click btnClearAll");
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "Draft.txt"), "not a configuration");
             player.Run("click btnOpenLoad");
             player.Run("click btnMissionConfig");
-            player.Run("click btnLoad");
-            player.Step(3);
+            InCommaCulture(() =>
+            {
+                player.Run("click btnLoad");
+                player.Step(3);
+            });
             Assert.Null(GameObject.Find("pnlLoad"));
             var loaded = GameObject.Find(bName);
             Assert.Equal(x, loaded.transform.position.x, 2);

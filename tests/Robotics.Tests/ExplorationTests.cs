@@ -21,6 +21,13 @@ namespace Robotics.Tests
             Assert.True(OctreeUtility.explored.Count > explored);
             var spawn = new Vector3(0, 2, -12);
             Assert.Contains(Enumerable.Range(0, 3), i => !Near(MovementUtility.GetPos(i), spawn, 5));
+
+            // every simulation releases its octree when it ends, not only the first in a process
+            var first = OctreeUtility.octree;
+            Simulation(1);
+            var second = OctreeUtility.octree;
+            Scene("MainMenu");
+            Assert.True(first.disposed && second.disposed);
         }
 
         [Fact]
@@ -38,6 +45,21 @@ namespace Robotics.Tests
             Assert.True(tree.RayIntersect(new Ray(new Vector3(-6, -6, -20), Vector3.forward), 100));
             Assert.False(tree.RayIntersect(new Ray(new Vector3(6, 6, -20), Vector3.forward), 100));
             tree.Dispose();
+
+            // the last octant of each level splits down to the last level too
+            var corner = new Bounds(new Vector3(6, 6, 6), Vector3.one * 2);
+            var deep = new Octree(new Bounds(Vector3.zero, Vector3.one * 16), new[] { corner }, 0, 3);
+            Assert.Equal(3, deep.GetCurrentLevel(deep.Contains(corner.center)));
+            deep.Dispose();
+
+            // a ray through an empty tree hits nothing, one through a tree inside an obstacle hits it
+            var ray = new Ray(new Vector3(6, 6, -20), Vector3.forward);
+            var empty = new Octree(new Bounds(Vector3.zero, Vector3.one * 16), new Bounds[0], 0, 3);
+            Assert.False(empty.RayIntersect(ray, 100));
+            empty.Dispose();
+            var buried = new Octree(new Bounds(Vector3.zero, Vector3.one * 16), new[] { new Bounds(Vector3.zero, Vector3.one * 20) }, 0, 3);
+            Assert.True(buried.RayIntersect(ray, 100));
+            buried.Dispose();
         }
 
         // the exploration cell holding a point: the octant at the exploration layer, or a leaf above it

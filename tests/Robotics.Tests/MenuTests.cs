@@ -10,14 +10,19 @@ namespace Robotics.Tests
     // S1 main menu, S12 fly camera and menus
     public class MenuTests
     {
+        // the origin's fields read the same where numbers take a decimal comma
         [Fact]
-        public void StartSpawnsTheChosenNumberOfAgentsAtTheGivenOrigin()
+        public void StartSpawnsTheChosenNumberOfAgentsAtTheGivenOrigin() => InCommaCulture(() =>
         {
             var player = Scene("MainMenu");
             player.Run("slide sldAgentCount 5");
             player.Run("type inpAgentCount many");
             Assert.Equal(5, AgentSpawn.spawnCount);
             player.Run("type inpAgentCount 4");
+            // an origin that is not a number keeps the menu
+            player.Run("type inpLatitude north");
+            player.Run("click btnStart");
+            Assert.Null(GameObject.Find("pnlLoading"));
             player.Run("type inpLatitude 10.5");
             player.Run("click btnStart");
             player.Step(3);
@@ -26,7 +31,7 @@ namespace Robotics.Tests
             Assert.Equal(new[] { 0, 1, 2, 3 }, ids);
             Assert.Equal(10.5f, GPSUtility.Origin.lat);
             Assert.Equal(-86.9212f, GPSUtility.Origin.lon);
-        }
+        });
 
         [Fact]
         public void CameraFliesAndThePauseMenuChangesItsModesAndReturnsToTheMainMenu()
@@ -41,6 +46,26 @@ namespace Robotics.Tests
             // the player steps at 20 ms a frame
             player.Step(100);
             Assert.Contains("gui 20.0 ms (50 fps)", player.Run("show"));
+
+            // a right-drag turns the camera as far at twice the frame rate
+            float Turn(float frame)
+            {
+                Vector3 before = rig.forward;
+                Engine.SetMousePosition(new Vector3(900, 500, 0));
+                Engine.Step(frame);
+                Engine.SetMouseButton(1, true);
+                for (int i = 1; i <= 6; i++)
+                {
+                    Engine.SetMousePosition(new Vector3(900 + 20 * i, 500, 0));
+                    Engine.Step(frame);
+                }
+                Engine.SetMouseButton(1, false);
+                Engine.Step(frame);
+                return (float)System.Math.Acos(Mathf.Clamp(Vector3.Dot(before, rig.forward), -1, 1)) * Mathf.Rad2Deg;
+            }
+            float turned = Turn(0.02f);
+            Assert.True(turned > 1, turned.ToString());
+            Assert.Equal(turned, Turn(0.01f), 1);
 
             player.Run("key P");
             player.Run("keyup P");

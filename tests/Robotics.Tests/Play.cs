@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -115,5 +116,17 @@ namespace Robotics.Tests
             new Vector3(json.GetProperty("x").GetSingle(), json.GetProperty("y").GetSingle(), json.GetProperty("z").GetSingle());
 
         public static bool Near(Vector3 a, Vector3 b, float distance) => Vector3.Distance(a, b) <= distance;
+
+        // the action runs where numbers are written with a decimal comma, as in much of Europe
+        public static void InCommaCulture(Action action)
+        {
+            var saved = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try { action(); }
+            finally { CultureInfo.CurrentCulture = saved; }
+        }
     }
 }

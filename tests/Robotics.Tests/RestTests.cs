@@ -143,8 +143,21 @@ namespace Robotics.Tests
             var single = Json(Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":1,\"Data\":{\"lat\":40.0001,\"lon\":-86.0001,\"alt\":190}}").body);
             Assert.Equal(GPSUtility.LatLongAltToXYZ(lla, GPSUtility.Origin).x, single.GetProperty("x").GetSingle());
             Assert.Equal(10, single.GetProperty("y").GetSingle());
+            // a hundredth of a degree north and west of an origin at 40 degrees latitude lies 1110.35 m north and 853.94 m west
+            var hundredth = Position(Json(Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":1,\"Data\":{\"lat\":40.01,\"lon\":-86.01,\"alt\":190}}").body));
+            Assert.True(Near(hundredth, new Vector3(-853.94f, 10, 1110.35f), 0.5f), hundredth.ToString());
             Assert.Equal(202, Post(player, "/Vehicle/Position/LLA/Multi", "{\"positions\":[{\"Id\":0,\"Data\":{\"lat\":40,\"lon\":-86,\"alt\":185}}]}").status);
             Assert.Equal(422, Post(player, "/Vehicle/Position/LLA/Single", "{\"Id\":5,\"Data\":{\"lat\":40,\"lon\":-86,\"alt\":185}}").status);
+
+            // an agent sent on once it is idle keeps that move when other work is queued after
+            Post(player, "/Vehicle/Position/XYZ/Single", "{\"Id\":0,\"X\":0,\"Y\":1,\"Z\":0}");
+            for (int i = 0; i < 500 && TaskUtility.GetAgent(0).IsActive; i++) player.Step();
+            Assert.False(TaskUtility.GetAgent(0).IsActive);
+            Post(player, "/Vehicle/Position/XYZ/Single", "{\"Id\":0,\"X\":2,\"Y\":1,\"Z\":0}");
+            player.Step();
+            TaskUtility.EnqueueTask(new ExploreTask(80));
+            player.Step(2);
+            Assert.IsType<MoveToLocationTask>(TaskUtility.GetAgent(0).CurrentTask);
         }
     }
 }

@@ -90,6 +90,13 @@ namespace Robotics.Tests
             Assert.Equal(values.OrderBy(v => v), Drain(min));
             Assert.Equal(values.OrderByDescending(v => v), Drain(max));
             Assert.Equal(new[] { 9, 12, 7, 15, 4, 3, 1 }, Drain(custom));
+
+            // threads popping at once each take a value of their own, and none is lost
+            var shared = new ThreadedHeapManager(4, HeapDir.Min);
+            for (int i = 0; i < 20000; i++) shared.Push(i);
+            var taken = new System.Collections.Concurrent.ConcurrentBag<int>();
+            System.Threading.Tasks.Parallel.For(0, 4, _ => { while (shared.Pop(out int v)) taken.Add(v); });
+            Assert.Equal(Enumerable.Range(0, 20000), taken.OrderBy(v => v));
         }
 
         class Calls : CascadeInherit
@@ -126,6 +133,12 @@ namespace Robotics.Tests
             Assert.False(task.IsComplete);
             player.Step();
             Assert.True(task.IsComplete);
+
+            // completing a pending task ends it, without waiting on the coroutine
+            var pending = new Autonomy.ExploreTask();
+            Object.FindObjectOfType<PathPoints>().StartCoroutine(pending.RunTask(1));
+            Assert.True(System.Threading.Tasks.Task.Run(pending.Complete).Wait(2000));
+            Assert.True(pending.IsComplete);
         }
 
         [Fact]

@@ -29,8 +29,21 @@ namespace Robotics.Tests
 
             var lidars = (IDictionary)typeof(LidarVisualizer).GetField("lidarsDict", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LidarVisualizer.Instance);
             Assert.Same(capture, lidars[capture.id]);
-            Assert.True(PointCloudManager_PerFrame.Instance);
-            Assert.True(PointCloudManager_Persistent.Instance);
+            // a persistent point keeps its scale when its colour or position changes
+            var persistent = PointCloudManager_Persistent.Instance;
+            persistent.AddCapacity(1);
+            persistent.SetPointScale(0, Vector3.one);
+            persistent.SetPointColor(0, Color.red);
+            persistent.SetPointPos(0, Vector3.up);
+            Assert.Equal(Vector3.one, persistent.Points[0].scale);
+
+            // a frame's points are drawn by every camera that renders the frame
+            var perFrame = PointCloudManager_PerFrame.Instance;
+            var point = new Point { pos = Vector3.up, scale = Vector3.one };
+            perFrame.AddPoint(ref point);
+            capture.cams[0].Render();
+            capture.cams[1].Render();
+            Assert.Single(perFrame.Points);
         }
     }
 }

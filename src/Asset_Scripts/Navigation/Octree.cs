@@ -22,7 +22,7 @@ namespace SpatialPartitioning
         {
 
             maxLayers = _maxLayers;
-            int octantCount = 1 + (int)Mathf.Pow(8, maxLayers);
+            int octantCount = ((int)Mathf.Pow(8, maxLayers + 1) - 1) / 7;
 
             bitData = new TreeBitData[octantCount];
             bitData[0].CelActive = true;
@@ -154,7 +154,7 @@ namespace SpatialPartitioning
                 {
                     IterateChildrenAddToQueue(index, scratchQueue);
                 }
-                else if (bitData[index].CurrentLevel < maxLayers && containedBounds[index].Length > octantCapacity)
+                else if (bitData[index].CurrentLevel < maxLayers && containedBounds[index]?.Length > octantCapacity)
                 {
                     Subdivide(index);
                 }
@@ -256,7 +256,7 @@ namespace SpatialPartitioning
                     }
                     else
                     {
-                        if (containedBounds[tryIndex].Length > 0)
+                        if (!IsCelActive(tryIndex) || containedBounds[tryIndex]?.Length > 0)
                             return true;
                     }
                 }

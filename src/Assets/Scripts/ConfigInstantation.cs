@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using static Assets.Scripts.NodeGraph.Scripts.NodeStructs;
 using NodeGraph;
@@ -58,7 +59,7 @@ public class ConfigInstantation : MonoBehaviour
         stringPos = stringPos.Substring(1, stringPos.Length - 2);
        
         string[] tempPos = stringPos.Split(',');
-        v = new Vector3(float.Parse(tempPos[0]), float.Parse(tempPos[1]), float.Parse(tempPos[2]));
+        v = new Vector3(float.Parse(tempPos[0], CultureInfo.InvariantCulture), float.Parse(tempPos[1], CultureInfo.InvariantCulture), float.Parse(tempPos[2], CultureInfo.InvariantCulture));
       
         return v;
     }
@@ -71,7 +72,7 @@ public class ConfigInstantation : MonoBehaviour
         {
             case "Composite":
                 var comp = controller.comps.Composite.Cast<Composite>().Where(c => c.Name == objName).FirstOrDefault();
-                if (comp.Name != "")
+                if (!string.IsNullOrEmpty(comp.Name))
                 {
                     nodeData.nodeAction = comp.Action;
                     nodeData.nodeDescription = comp.Descriptor;
@@ -82,7 +83,7 @@ public class ConfigInstantation : MonoBehaviour
 
             case "Event":
                 var evnt = controller.events.Event.Cast<Assets.Scripts.NodeGraph.Scripts.NodeStructs.Event>().Where(e => e.Name == objName).FirstOrDefault();
-                if (evnt.Name != "")
+                if (!string.IsNullOrEmpty(evnt.Name))
                 {
                     nodeData.nodeAction = evnt.Action;
                     nodeData.nodeDescription = evnt.Descriptor;
@@ -93,7 +94,7 @@ public class ConfigInstantation : MonoBehaviour
 
             case "Tactic":
                 var tact = controller.tactics.Tactic.Cast<Tactic>().Where(t => t.Name == objName).FirstOrDefault();
-                if (tact.Name != "")
+                if (!string.IsNullOrEmpty(tact.Name))
                 {
                     nodeData.nodeAction = tact.Action;
                     nodeData.nodeDescription = tact.Descriptor;
@@ -105,7 +106,7 @@ public class ConfigInstantation : MonoBehaviour
 
             case "Primitive":
                 var prim = controller.prims.Primitive.Cast<Primitive>().Where(p => p.Name == objName).FirstOrDefault();
-                if (prim.Name != "")
+                if (!string.IsNullOrEmpty(prim.Name))
                 {
                     nodeData.nodeAction = prim.Action;
                     nodeData.nodeDescription = prim.Descriptor;

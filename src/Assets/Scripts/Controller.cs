@@ -109,12 +109,18 @@ public class Controller : MonoBehaviour {
                     obj.transform.parent = nodeMaster.gameObject.transform;
                     undo.affectedObjects.Add(obj.name);
                 }
+                else if (obj.GetComponent<Node_Link>())
+                {
+                    this.gameObject.GetComponent<MaterialChange>().HighlightLink(obj, false);
+                }
             }
 
             this.gameObject.GetComponent<UndoController>().PushToUndoList(undo);
             selectedGameObjects.Clear();
         }
 
+        if (node == null)
+            return;
         currentlySelected3dNode = node;
         this.gameObject.GetComponent<MaterialChange>().HighlightNode(node, true);
         currentlySelectedGo = node;
@@ -124,7 +130,7 @@ public class Controller : MonoBehaviour {
     // set the currently selected link
     public void SetCurrentlySelectedLink(GameObject link)
     {
-        if (currentlySelectedLink != null && !Input.GetKey(KeyCode.LeftShift))
+        if (!Input.GetKey(KeyCode.LeftShift))
         {
             foreach(GameObject obj in selectedGameObjects)
             {
@@ -132,6 +138,11 @@ public class Controller : MonoBehaviour {
                 {
                     var go = obj;
                     this.gameObject.GetComponent<MaterialChange>().HighlightLink(go, false);
+                }
+                else if (obj.GetComponent<NodeData>())
+                {
+                    this.gameObject.GetComponent<MaterialChange>().HighlightNode(obj, false);
+                    obj.transform.parent = nodeMaster.gameObject.transform;
                 }
             }
 
@@ -304,7 +315,7 @@ public class Controller : MonoBehaviour {
                 {
                     if (!isDrawingLink)
                     {
-                        if (hit.transform.localScale.x < 0.1)
+                        if (hit.transform == null || hit.transform.localScale.x < 0.1)
                         {
                             if (!(Input.GetKey(KeyCode.LeftShift)))
                             {
@@ -409,7 +420,7 @@ public class Controller : MonoBehaviour {
         temp.nodeGameObjectName = go.name;
         temp.nodeName = name;
         temp.nodeTag = tag;
-        temp.nodePosition = go.transform.position.ToString();
+        temp.nodePosition = go.transform.position.ToString("F5");
 
         if (!clearAll)
         {

@@ -63,7 +63,7 @@ public class FPSControls : MonoBehaviour
         acc = Vector3.zero;
     }
 
-    void FixedUpdate()
+    void Update()
     {
         acc = Vector3.zero;
         vel *= (1 - controlSettings.dragAmount);

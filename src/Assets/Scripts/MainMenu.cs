@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -36,10 +37,12 @@ public class MainMenu : MonoBehaviour
 
     public void OnStart()
     {
+        // an origin that is not a number leaves the menu as it is
+        if (!float.TryParse(originFields.latField.text, NumberStyles.Float, CultureInfo.InvariantCulture, out float lat)
+            || !float.TryParse(originFields.longField.text, NumberStyles.Float, CultureInfo.InvariantCulture, out float lon)
+            || !float.TryParse(originFields.altField.text, NumberStyles.Float, CultureInfo.InvariantCulture, out float alt))
+            return;
         LoadPanel.SetActive(true);
-        float lat = float.Parse(originFields.latField.text);
-        float lon = float.Parse(originFields.longField.text);
-        float alt = float.Parse(originFields.altField.text);
         GPSUtility.LatLongAltData data = new GPSUtility.LatLongAltData(lat, lon, alt);
         GPSUtility.Init(data);
         SceneManager.LoadScene("BlankToLoad");

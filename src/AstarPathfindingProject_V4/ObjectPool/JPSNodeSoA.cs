@@ -143,6 +143,7 @@ namespace Pathfinding
 			inUseIDs.Dispose();
 			prevIDs.Dispose();
 			currentDists.Dispose();
+			counter.Dispose();
         }
 	}
 }

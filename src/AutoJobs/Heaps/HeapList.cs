@@ -16,7 +16,8 @@ namespace HeapStuff {
 		public HeapList(int[] toCopy) {
 			this.arr = new int[toCopy.Length];
 			Array.Copy(toCopy, this.arr, toCopy.Length);
-			this.Capacity = 1;
+			this.Capacity = toCopy.Length;
+			this.count = toCopy.Length;
 		}
 
 		public HeapList(int capacity) {
@@ -48,7 +49,7 @@ namespace HeapStuff {
 		}
 
 		private void Realloc() {
-			this.Capacity *= 2;
+			this.Capacity = Math.Max(1, this.Capacity * 2);
 			Array.Resize(ref this.arr, this.Capacity);
 		}
 
@@ -80,8 +81,8 @@ namespace HeapStuff {
 			return false;
 		}
 
-		public IEnumerator<int> GetEnumerator() => ((IEnumerable<int>)this.arr).GetEnumerator();
-		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => ((IEnumerable<int>)this.arr).GetEnumerator();
+		public IEnumerator<int> GetEnumerator() => ((IEnumerable<int>)new ArraySegment<int>(this.arr, 0, this.count)).GetEnumerator();
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => this.GetEnumerator();
 
 		public int this[int key] {
 			[MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -65,10 +65,10 @@ namespace HeapStuff {
 		public bool intestOrder() {
 			for (var i = 1; i < this.arr.count; i++) {
 				if (this.dir == HeapDir.Max) {
-					if (this.toCompare.Compare(this.arr[0], this.arr[i]) < 1) return false;
+					if (this.toCompare.Compare(this.arr[0], this.arr[i]) < 0) return false;
 				}
 				else if (this.dir == HeapDir.Min) {
-					if (this.toCompare.Compare(this.arr[0], this.arr[i]) > -1) return false;
+					if (this.toCompare.Compare(this.arr[0], this.arr[i]) > 0) return false;
 				}
 			}
 			return true;

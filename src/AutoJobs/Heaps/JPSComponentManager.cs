@@ -94,11 +94,11 @@ namespace Pathfinding {
 		}
 
 		public void Destroy() {
+			if (destroyed || Instance != this) return;
+			destroyed = true;
 			foreach (var item in components) {
 				item.Dispose();
 			}
-			if (destroyed) return;
-			destroyed = true;
 			castDir.Dispose();
 		}
 	}

@@ -60,7 +60,7 @@ namespace JobMovement {
 			var id = activeID[index];
 			var path = paths[id];
 			var targetID = targetIDs[index];
-			var pathLen = path.Capacity;
+			var pathLen = path.Count;
 			var iter = iterators[id];
 			var waitData = waitDataArr[id];
 			if (waitData.Waiting) return;
@@ -79,7 +79,7 @@ namespace JobMovement {
 			float dist = Vector3.SqrMagnitude(posNow - point);
 			if (!SpatialPartitioning.OctreeUtility.limbo.Contains(targetID))
 			{
-				iter = path.Capacity;
+				iter = path.Count;
 				waitData.Moving = false;
 			}
 			else if (dist < distThreshold && iter <= pathLen) {
@@ -118,7 +118,7 @@ namespace JobMovement {
 			var acc = accData[id];
 
 			var i = iterators[id];
-			if (i == path.Capacity) {
+			if (i == path.Count) {
 				return;
 			}
 
@@ -148,7 +148,7 @@ namespace JobMovement {
 			}
 
 			var i = iterators[id];
-			if (i == path.Capacity) {
+			if (i == path.Count) {
 				return;
 			}
 

@@ -11,10 +11,7 @@ namespace Autonomy
 
         public void Complete()
         {
-            while (!IsComplete)
-            {
-                
-            }
+            IsComplete = true;
         }
 
         public IEnumerator RunTask(int AgentID)

@@ -13,6 +13,8 @@ public class MaterialChange : MonoBehaviour
     public Vector4 color1 = new Vector4(0, 1, .25f, 1);
     public Vector4 color2 = new Vector4(0, .5f, .5f, 1);
     public float changeInTime = .2f;
+    //the outline animation running on each node part
+    private Dictionary<GameObject, IEnumerator> pulses = new Dictionary<GameObject, IEnumerator>();
 
     // Start is called before the first frame update
     void Start()
@@ -50,11 +52,12 @@ public class MaterialChange : MonoBehaviour
             //get a single material
             Material[] singleMaterialArray = new[] { temp[i] };
             node.transform.GetChild(i).GetComponent<MeshRenderer>().materials = singleMaterialArray;
+            //stop the part's running outline animation, so that they do not stack
+            if (pulses.TryGetValue(node.transform.GetChild(i).gameObject, out IEnumerator pulse))
+                StopCoroutine(pulse);
             //start the outline animation for 3d node selection group
             if(highlight)
-                StartCoroutine(PulseOutline(node.transform.GetChild(i).gameObject));
-            else
-                StopCoroutine(PulseOutline(node.transform.GetChild(i).gameObject));
+                StartCoroutine(pulses[node.transform.GetChild(i).gameObject] = PulseOutline(node.transform.GetChild(i).gameObject));
         }
 
     }

@@ -10,8 +10,10 @@ public class SelectCubeMeshProcessing : MonoBehaviour {
     {
 
         if(mesh==null)
+        {
             mesh = GetComponent<MeshFilter>().sharedMesh;
-        oNormals = mesh.normals;
+            oNormals = mesh.normals;
+        }
         init();
     }
 

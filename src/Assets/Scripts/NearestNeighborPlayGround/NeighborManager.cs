@@ -27,7 +27,7 @@ namespace NearestNeighbor
 
         public void Destroy()
         {
-            if (!enabled) return;
+            if (!commands.IsCreated) return;
             getNeighborsHandle.Complete();
             commands.Dispose();
             hits.Dispose();
@@ -54,6 +54,12 @@ namespace NearestNeighbor
         }
 
         public void Disable()
+        {
+            Destroy();
+        }
+
+        // a manager disabled in Awake is not in the managers' cycle, so it releases its arrays here
+        private void OnDestroy()
         {
             Destroy();
         }

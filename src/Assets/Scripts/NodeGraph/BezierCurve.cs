@@ -16,7 +16,7 @@ namespace NodeGraph {
             float x_Len = Mathf.Abs(_endPos.x - _startPos.x);
             float y_Len = Mathf.Abs(_endPos.y - _startPos.y);
             
-            x_Len = Mathf.Min(x_Len, 0.5f);
+            x_Len = Mathf.Min(x_Len, 100.0f);
             y_Len = Mathf.Max(y_Len, 100.0f);
             float tanMag = 1.0f / y_Len;
             tanMag *= x_Len;

@@ -170,7 +170,7 @@ namespace NodeGraph {
 
 		// Lerps the line width and collider radii over scaleTime
         protected override IEnumerator lerpScaleOverTime(bool dir) {
-			if (isOScale == dir)
+			if (isOScale != dir)
 				yield break;
 			isOScale = !dir;
 			float startTime = Time.time;

@@ -52,11 +52,11 @@ namespace HeapStuff
         {
             for (int i = 0; i < count; i++)
             {
-                if (i < count - 1 && locks[i].IsWriteLockHeld)
+                // a heap another thread is writing is passed over, but for the last one
+                if (!locks[i].TryEnterWriteLock(i < count - 1 ? 0 : -1))
                     continue;
 
                 bool success = false;
-                locks[i].EnterWriteLock();
 
                 try
                 {
@@ -177,7 +177,7 @@ namespace HeapStuff
 
                 try
                 {
-                    heaps[index].Pop();
+                    result = heaps[index].Pop();
                 }
                 finally { l.ExitWriteLock(); }
             }
@@ -216,7 +216,7 @@ namespace HeapStuff
 
                 try
                 {
-                    heaps[index].Pop();
+                    result = heaps[index].Pop();
                 }
                 finally { l.ExitWriteLock(); }
             }

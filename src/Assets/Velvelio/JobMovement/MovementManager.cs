@@ -30,7 +30,12 @@ namespace JobMovement
                 Instance = this;
                 destroyed = false;
             }
-            else return;
+            else
+            {
+                // a second manager stays out of the cycle; the first one owns the movement data
+                enabled = false;
+                return;
+            }
 
             components = FindObjectsOfType<BaseMovement>();
             Array.Sort(components, (x, y) =>
@@ -94,7 +99,7 @@ namespace JobMovement
         #region Memory
         private void OnDestroy()
         {
-            if (destroyed)
+            if (destroyed || Instance != this)
                 return;
             Destroy();
             destroyed = true;

@@ -51,7 +51,7 @@ namespace JobMovement
 
             List<Vector3> _path = new List<Vector3>();
             _path.Add(transform.position);
-            for (; i < path.Capacity; i++)
+            for (; i < path.Count; i++)
                 _path.Add(path[i]);
 
             lr.positionCount = _path.Count;
@@ -75,10 +75,10 @@ namespace JobMovement
             foreach (var node in _path)
                 path.Add(node);
             IsWaiting = false;
-            if(path.Capacity > 0)
-                UpdateRenderPath();
             MovementUtility.paths[movementID] = path;//Setting the container.
             MovementUtility.iterators[movementID] = 0;//set iterator count to 0
+            if(path.Count > 0)
+                UpdateRenderPath();
         }
 
         public JobHandle FirstJobCycle(JobHandle dependancy)

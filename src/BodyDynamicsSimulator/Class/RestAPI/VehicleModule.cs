@@ -231,6 +231,8 @@ namespace VehicleAPI
 
 		private object GetNeighborsAt(int index)
 		{
+			if (index < 0 || index >= NeighborUtility.NeighborMask.Capacity)
+				return Response.AsJson("Index out of range", HttpStatusCode.UnprocessableEntity);
 			var data = new SerializedBitArray(NeighborUtility.NeighborMask[index]);
 
 			return data;

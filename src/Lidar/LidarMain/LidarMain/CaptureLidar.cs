@@ -83,6 +83,8 @@ public class CaptureLidar : BaseSensor
 
     void OnDestroy()
     {
+        foreach (var rt in rts)
+            rt.Release();
         LidarVisualizer.Instance.removeFromDict(id);
     }
 

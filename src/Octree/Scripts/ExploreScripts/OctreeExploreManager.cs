@@ -145,6 +145,9 @@ public class OctreeExploreManager : MonoBehaviour, IBaseManager
         var start = frameNum * groupSize;
         var end = start + groupSize;
 
+        if(frameNum == (cycleTime-1))
+            end = entities.Length;
+
         for (int i = start; i < end; i++)
         {
             var e = entities[i];

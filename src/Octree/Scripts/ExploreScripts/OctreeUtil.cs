@@ -95,6 +95,7 @@ namespace SpatialPartitioning
                 UniformPointsOnSphere(numPoints), Allocator.Persistent);
 
             clearBarrier = new Barrier(0);
+            disposedValue = false;
         }
 
         // Fibonacci Lattice based ordering (nonrandom easily repeateble ordering)

@@ -125,7 +125,7 @@ public class SteeringComponent : MonoBehaviour
         castHandle = RaycastCommand.ScheduleBatch(rayCommands, rayHits, 5, createCastHandle);
         checkHandle = checkRayCastJob.Schedule(castHandle);
 
-        checkNeighborHandle = checkNeighborJob.Schedule();
+        checkNeighborHandle = checkNeighborJob.Schedule(steeringSetupHandle);
 
         changeAccHandle = changeAccJob.Schedule(JobHandle.CombineDependencies(checkHandle, checkNeighborHandle));
     }
@@ -139,7 +139,7 @@ public class SteeringComponent : MonoBehaviour
 
     void OnDestroy()
     {
-        if (!enabled) return;
+        if (!hitNeighbor.IsCreated) return;
         changeAccHandle.Complete();
 
         rayCommands.Dispose();
@@ -288,7 +288,7 @@ struct CheckNeighborJob : IJob
 
         for (var i = 0; i < neightborMask[id].Length; i++)
         {
-            if (!neightborMask[id][i]) continue;
+            if (!neightborMask[id][i] || i == id) continue;
 
             var dist = (posArr[i] - startPos).sqrMagnitude;
             if (dist >= minSqrDist) continue;
@@ -296,8 +296,8 @@ struct CheckNeighborJob : IJob
             closestNeighborPos[0] = posArr[i];
             minSqrDist = dist;
 
-            if (dist == 0) break;
             hitNeighbor[0] = 1;
+            if (dist == 0) break;
         }
     }
 }

@@ -41,6 +41,9 @@ public struct CreatePathTask : ITask, ITaskStruct
     }
 
     ICreatePathWrapper parentTask;
+    // the one handler subscribed to the path search, held where every copy of this struct (the one the handler
+    // runs on too) finds it, so that any of them removes it
+    private Action<List<Vector3>>[] pathTrigger;
 
     public CreatePathTask(ICreatePathWrapper t, GameObject GO)
     {
@@ -58,6 +61,8 @@ public struct CreatePathTask : ITask, ITaskStruct
         }
 
         parentTask = t;
+        pathTrigger = new Action<List<Vector3>>[1];
+        pathTrigger[0] = PathTrigger;
     }
 
     /// <summary>
@@ -68,7 +73,7 @@ public struct CreatePathTask : ITask, ITaskStruct
         Vector3 pos = pathComponent.pos;
         Vector3 end = prevData.point;
 
-        jpsComponent.PathFoundEvent += PathTrigger;
+        jpsComponent.PathFoundEvent += pathTrigger[0];
         jpsComponent.FindPath(ref pos, ref end);
     }
 
@@ -79,7 +84,7 @@ public struct CreatePathTask : ITask, ITaskStruct
     public void StartPathFinding(ref Vector3 end)
     {
         Vector3 pos = pathComponent.pos;
-        jpsComponent.PathFoundEvent += PathTrigger;
+        jpsComponent.PathFoundEvent += pathTrigger[0];
         jpsComponent.FindPath(ref pos, ref end);
     }
 
@@ -112,6 +117,7 @@ public struct CreatePathTask : ITask, ITaskStruct
 
         NativeList<Vector3> old = MovementUtility.paths[movementID];
         MovementUtility.paths[movementID] = path;
+        old.Dispose();
         MovementUtility.iterators[movementID] = 0;
 
         parentTask.CreateComplete(path);
@@ -145,7 +151,7 @@ public struct CreatePathTask : ITask, ITaskStruct
 
     public void Dispose()
     {
-        jpsComponent.PathFoundEvent -= PathTrigger;
+        jpsComponent.PathFoundEvent -= pathTrigger[0];
     }
 
     public void SecondCycle()

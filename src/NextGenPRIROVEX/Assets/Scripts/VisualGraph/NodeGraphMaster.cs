@@ -221,7 +221,7 @@ namespace NodeGraph
             if (!linkActive)
                 return;
 
-            if (linkStart.GetGameObject() == null && linkEnd.GetGameObject() == null){
+            if (linkStart.GetGameObject() == null || linkEnd.GetGameObject() == null){
                 return;
             }
                 

@@ -78,8 +78,8 @@ namespace NodeGraph
                 float startTime = Time.time;
                 float endTime = startTime + scaleTime;
 
-                Vector3 targetScale = dir ? vScale : vScale * mouseScaleAmount;
-                Vector3 sourceScale = dir ? vScale * mouseScaleAmount : vScale;
+                Vector3 targetScale = dir ? vScale * mouseScaleAmount : vScale;
+                Vector3 sourceScale = dir ? vScale : vScale * mouseScaleAmount;
 
                 while (Time.time < endTime)
                 {

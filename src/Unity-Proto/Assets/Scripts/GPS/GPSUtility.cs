@@ -64,18 +64,18 @@ public static class GPSUtility
 		const float a3 = 2f;
 
 		// Get the length of the first circle
-		float latFactor = a1 - a2 * Mathf.Cos(a3 * Origin.lat);
+		float latFactor = a1 - a2 * Mathf.Cos(a3 * Origin.lat * Mathf.Deg2Rad);
 
 		// global positioning coefficients can be further expanded as the earth
 		// is not a perfect sphere, to get a more accurate measurement of the
 		// length of a latitude.
 		const float b1 = 1.175f;
 		const float b2 = 4f;
-		latFactor += b1 * Mathf.Cos(b2 * Origin.lat);
+		latFactor += b1 * Mathf.Cos(b2 * Origin.lat * Mathf.Deg2Rad);
 
 		const float c1 = .0023f;
 		const float c2 = 6f;
-		latFactor -= c1 * Mathf.Cos(c2 * Origin.lat);
+		latFactor -= c1 * Mathf.Cos(c2 * Origin.lat * Mathf.Deg2Rad);
 		
 
 		return latFactor;
@@ -91,15 +91,15 @@ public static class GPSUtility
 		// you can see, if the latitude  is 0 that the length of the
 		// longitude is at its max
 		// if the latitude is pi/2, we at the north pole and the length becomes 0
-		float lonFactor = a1 * Mathf.Cos(Origin.lon);
+		float lonFactor = a1 * Mathf.Cos(Origin.lat * Mathf.Deg2Rad);
 
 		const float a3 = 93.5f;
 		const float a4 = 3;
-		lonFactor -= a3 * Mathf.Cos(a4 * Origin.lon);
+		lonFactor -= a3 * Mathf.Cos(a4 * Origin.lat * Mathf.Deg2Rad);
 
 		const float a5 = .118f;
 		const float a6 = 5;
-		lonFactor += a5 * Mathf.Cos(a6 * Origin.lon);
+		lonFactor += a5 * Mathf.Cos(a6 * Origin.lat * Mathf.Deg2Rad);
 		
 		return lonFactor;
 	}
@@ -117,7 +117,7 @@ public static class GPSUtility
 		// lon is x and an alt is y
 		Vector3 pos = new Vector3()
 		{
-			x = (data.lon - _origin.lon) * Mathf.Cos(_origin.lat) * LonXYZScaleFactor,
+			x = (data.lon - _origin.lon) * LonXYZScaleFactor,
 			z =  (data.lat - _origin.lat) * LatXYZScaleFactor,
 			y = data.alt - _origin.alt
 		};
@@ -131,11 +131,11 @@ public static class GPSUtility
 		pos.x /= LonXYZScaleFactor;
 		pos.z /= LatXYZScaleFactor;
 
-		// this assumes it's on a flat plane so that cos(lat) is not messed up by the change
-		// in latitude
+		// this assumes it's on a flat plane so that cos(lat), which the longitude scale holds,
+		// is not messed up by the change in latitude
 		LatLongAltData data = new LatLongAltData(
 			pos.z + _origin.lat,
-			pos.x / Mathf.Cos(_origin.lat) + _origin.lon,
+			pos.x + _origin.lon,
 			pos.y + _origin.alt);
 
 		return data;

@@ -46,7 +46,7 @@ public class CamManager : MonoBehaviour
     {
         public NativeArray<byte> byteArr;
         public NativeArray<Color32> colorArr;
-        public const int STRIDE = 16;
+        public const int STRIDE = 4;
         public unsafe void Execute(int index)
         {
             int nindex = STRIDE * index;
@@ -103,6 +103,7 @@ public class CamManager : MonoBehaviour
         t.LoadRawTextureData(nbytes);
         t.Apply();
         bytes = t.EncodeToJPG();
+        Destroy(t);
     }
     void WaitForAsync(Action action)
     {
@@ -144,6 +145,7 @@ public class CamManager : MonoBehaviour
                 Action a = args.command;
                 a?.Invoke();
                 tempRT.Release();
+                Destroy(tempRT);
             }
         };
         var readback = AsyncGPUReadback.Request(tempRT, 0, TextureFormat.ARGB32, temp);

@@ -50,7 +50,7 @@ namespace NearestNeighbor
     public struct NeighborRayHitToArray : IJobParallelFor
     {
         [ReadOnly] public NativeArray<RaycastHit> hits;
-        [WriteOnly] public NativeList<NativeBitArray> bitArr;
+        [ReadOnly] public NativeList<NativeBitArray> bitArr;
 
         [ReadOnly] public int groupSize;
         public void Execute(int index)

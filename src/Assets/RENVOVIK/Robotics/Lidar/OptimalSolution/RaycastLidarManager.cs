@@ -204,7 +204,7 @@ public class RaycastLidarManager : MonoBehaviour, IBaseManager
 
     public void GetLidarData(GetLidarArgs args)
     {
-        NativeList<float> buffer = new NativeList<float>(args.size, Allocator.Temp);
+        NativeList<float> buffer = new NativeList<float>(args.size, Allocator.Persistent);
         InterpLidarJob job = new InterpLidarJob()
         {
             hitDist = hitDists,
@@ -213,7 +213,9 @@ public class RaycastLidarManager : MonoBehaviour, IBaseManager
             range = raysPerCaster,
         };
 
-        JobHandle handle = job.Schedule(args.size, 32);
+        // the next cycle's raycasts rewrite the distances this job reads
+        JobHandle handle = job.Schedule(args.size, 32, finalHandle);
+        finalHandle = handle;
         StartCoroutine(CompleteLidarJob(handle, buffer, args.callback));
     }
 
@@ -224,6 +226,7 @@ public class RaycastLidarManager : MonoBehaviour, IBaseManager
             yield return null;
         }
 
+        h.Complete();
         callback?.Invoke(data);
         yield break;
     }

@@ -53,7 +53,8 @@ public class LidarDataSO : ScriptableObject
 
     private void OnEnable()
     {
-        renderTextureRes.x = 1980 / numCameras;
+        if (numCameras > 0)
+            renderTextureRes.x = 1980 / numCameras;
         Shader.SetGlobalTexture("_NoiseTex", noiseTex);
     }
 

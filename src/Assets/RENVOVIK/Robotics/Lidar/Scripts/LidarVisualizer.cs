@@ -53,6 +53,11 @@ public class LidarVisualizer : MonoBehaviour
         lrm.SetFloat("_maxDist", lidarData.maxDistance);
     }
 
+    void OnDestroy()
+    {
+        Camera.onPostRender -= RenderPoints;
+    }
+
     void RenderPoints(Camera cam)
     {
         if (!lidarData.displayLidar) return;
@@ -60,8 +65,8 @@ public class LidarVisualizer : MonoBehaviour
         foreach(var data in lidarsDict)
         {
             lrm.SetVector("_camPos", data.Value.transform.position);
-            lidarData.lidarRenderMaterial.SetPass(0);
             lrm.SetTexture("_LidarTextures", data.Value.posArray);
+            lidarData.lidarRenderMaterial.SetPass(0);
             Graphics.DrawProcedural(MeshTopology.Points, count, lidarData.numCameras);
         }
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Unity.Collections.LowLevel.Unsafe;
 
 public class TextureTest : MonoBehaviour
 {
@@ -13,7 +14,7 @@ public class TextureTest : MonoBehaviour
         mat = GetComponent<Renderer>().material;
 
         tex = new Texture2D(256,256);
-        t = tex.GetNativeTexturePtr();
+        t = (IntPtr)tex.GetRawTextureData<byte>().GetUnsafePtr();
 
         unsafe
         {
@@ -34,6 +35,7 @@ public class TextureTest : MonoBehaviour
 
         }
 
+        tex.Apply();
         mat.SetTexture("_MainTex", tex);
     }
 

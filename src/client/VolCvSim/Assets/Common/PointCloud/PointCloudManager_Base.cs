@@ -65,6 +65,7 @@ namespace PointCloud
             pointBuffer = new ComputeBuffer(Points.Count, sizeof(float) * 3 * 2 + sizeof(float) * 4);
             pointBuffer.SetData(Points.ToArray());
             RenderMat.SetBuffer("pointBuffer", pointBuffer);
+            InitComputeShader();
         }
 
         protected virtual void RenderPoints(Camera cam)
@@ -95,7 +96,7 @@ namespace PointCloud
 
         IEnumerator DispatchWait(float waitTime = 0.1f)
         {
-            clearShader.Dispatch(0, Points.Count / 8, 1, 1);
+            clearShader.Dispatch(0, (Points.Count + 7) / 8, 1, 1);
             yield return new WaitForSeconds(waitTime);
             Point[] tempArr = new Point[Points.Count];
             pointBuffer.GetData(tempArr);

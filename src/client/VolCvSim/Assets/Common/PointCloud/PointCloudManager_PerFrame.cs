@@ -19,19 +19,28 @@ namespace PointCloud
             base.Awake();
         }
 
+        // the frame the points were added in: each camera that renders that frame draws them
+        int pointFrame;
+
         protected override void RenderPoints(Camera cam)
         {
 
             if (Points.Count < 0)
                 return;
 
+            if (pointFrame != Time.frameCount)
+                Points.Clear();
             CreateBuffer();
             base.RenderPoints(cam);
-            Points.Clear();
         }
 
         public void AddPoint(ref Point p)
         {
+            if (pointFrame != Time.frameCount)
+            {
+                Points.Clear();
+                pointFrame = Time.frameCount;
+            }
             Points.Add(p);
         }
     }

@@ -12,6 +12,7 @@ namespace PointCloud
         {
             Points[i] = new Point() {
                 pos = Points[i].pos,
+                scale = Points[i].scale,
                 color =c
             };
         }
@@ -21,6 +22,7 @@ namespace PointCloud
             Points[i] = new Point()
             {
                 pos =p,
+                scale = Points[i].scale,
                 color = Points[i].color
             };
         }

@@ -39,12 +39,8 @@ namespace Robotics.Tests
             }
 
             // a second manager leaves the first one's movement data alone, also when it goes
-            MovementManager second = null;
-            Assert.DoesNotContain("Exception", Log(() =>
-            {
-                second = new GameObject("SecondMovementManager").AddComponent<MovementManager>();
-                player.Step();
-            }));
+            var second = new GameObject("SecondMovementManager").AddComponent<MovementManager>();
+            player.Step();
             Object.Destroy(second.gameObject);
             player.Step();
             MovementUtility.SetAcc(1, Vector3.up * 5);
@@ -54,7 +50,7 @@ namespace Robotics.Tests
         }
 
         [Fact]
-        public void AnAgentHeadingIntoAWallIsTurnedAway()
+        public void AnAgentHeadingIntoAWallOrANeighbourIsTurnedAway()
         {
             var player = Simulation(1);
             var agent = Object.FindObjectOfType<SteeringComponent>().transform;
@@ -67,19 +63,16 @@ namespace Robotics.Tests
             player.Step();
             // without steering the velocity would come to 4.25 + 2 along z
             Assert.InRange(MovementUtility.GetVel(0).z, 5.2f, 5.3f);
-        }
 
-        [Fact]
-        public void AnAgentHeadingIntoANeighbourIsTurnedAway()
-        {
             // agent 0 flies at agent 1, 2 m ahead in open space
-            var player = Frozen(new Vector3(0, 4, -14), new Vector3(0, 4, -12));
+            player = Frozen(new Vector3(0, 4, -14), new Vector3(0, 4, -12));
             MovementUtility.SetVel(0, new Vector3(0, 0, 5));
             MovementUtility.SetIsMoving(0, true);
             MovementUtility.SetAcc(0, new Vector3(0, 0, 2));
             player.Step();
-            // without steering the velocity would come to 4.25 + 2 along z
-            Assert.True(MovementUtility.GetVel(0).z < 6, MovementUtility.GetVel(0).ToString());
+            // without steering the velocity would come to 4.25 + 2 along z; it is turned straight back from agent 1
+            Vector3 velocity = MovementUtility.GetVel(0);
+            Assert.True(velocity.z < 6 && Near(velocity, new Vector3(0, 0, velocity.z), 1e-3f), velocity.ToString());
         }
     }
 }

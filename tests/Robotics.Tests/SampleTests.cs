@@ -137,7 +137,9 @@ namespace Robotics.Tests
             // completing a pending task ends it, without waiting on the coroutine
             var pending = new Autonomy.ExploreTask();
             Object.FindObjectOfType<PathPoints>().StartCoroutine(pending.RunTask(1));
-            Assert.True(System.Threading.Tasks.Task.Run(pending.Complete).Wait(2000));
+            var completing = new System.Threading.Thread(pending.Complete) { IsBackground = true };
+            completing.Start();
+            Assert.True(completing.Join(2000));
             Assert.True(pending.IsComplete);
         }
 

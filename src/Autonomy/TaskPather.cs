@@ -12,7 +12,7 @@ namespace Autonomy
     {
         object osLock;
         HeapStuff.IntHeap openSet;
-        ConcurrentSet<Vector3> closedSet;
+        ConcurrentHashSet<Vector3> closedSet;
         List<Vector3> path;
 
         public JPSNodeSoA inUse;

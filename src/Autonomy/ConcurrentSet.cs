@@ -1,6 +1,0 @@
-namespace ConcurrentCollections
-{
-    public class ConcurrentSet<T>
-    {
-    }
-}

@@ -62,7 +62,7 @@ namespace HeapStuff {
 		}
 
 		//Tests if in logical order, finds conflicts
-		public bool intestOrder() {
+		public bool IsInOrder() {
 			for (var i = 1; i < this.arr.count; i++) {
 				if (this.dir == HeapDir.Max) {
 					if (this.toCompare.Compare(this.arr[0], this.arr[i]) < 0) return false;

@@ -15,8 +15,8 @@ using OctreePointF = SpatialPartitioning.OctreePointF;
 namespace Pathfinding {
 	public class JPSComponentManager : MonoBehaviour, IBaseManager {
 		public JPSDataSO data;
-		[SerializeField] private static JPSComponentManager hq = default;
-		private const float tao = 1.618034f;
+		[SerializeField] private static JPSComponentManager instance = default;
+		private const float goldenRatio = 1.618034f;
 		public NativeArray<Vector3> castDir;
 		public static JPSComponent[] components;
 		private MovementManager movManager;
@@ -30,9 +30,9 @@ namespace Pathfinding {
 		//Sets singleton of manager
 		public static JPSComponentManager Instance {
 			[MethodImpl(MethodImplOptions.AggressiveInlining)]
-			get => hq;
+			get => instance;
 			[MethodImpl(MethodImplOptions.AggressiveInlining)]
-			private set => hq = value;
+			private set => instance = value;
 		}
 
 		private void Awake() {

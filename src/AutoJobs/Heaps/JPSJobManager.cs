@@ -23,10 +23,10 @@ namespace Pathfinding {
         public Vector3 end;
 
         public void Execute(int i) {
-			var casterIdNowl = casterID[0];
-            if (casterIdNowl == -1) return;
+			var casterIdNow = casterID[0];
+            if (casterIdNow == -1) return;
 			var info = hits[i];
-			var posNow = inUse.positions[casterIdNowl];
+			var posNow = inUse.positions[casterIdNow];
 			Vector3 posToTest;
 			float cost;
 			if (info.normal != Vector3.zero) {
@@ -43,7 +43,7 @@ namespace Pathfinding {
 			var newCompPos = JPSNodeUtility.GenCompPos(ref posToTest);
 			if (closedSet.Add(newCompPos)) {
 				var item =
-					inUse.Add(ref posToTest, ref end, ref newCompPos, casterIdNowl);
+					inUse.Add(ref posToTest, ref end, ref newCompPos, casterIdNow);
 
 				openSet.Push(item);
 			}
@@ -112,8 +112,7 @@ namespace Pathfinding {
 			hash = hash * 16777619 ^ obj.x.GetHashCode();
 			hash = hash * 16777619 ^ obj.y.GetHashCode();
 			hash = hash * 16777619 ^ obj.z.GetHashCode();
-			int result = Mathf.Abs(hash);
-			return result;
+			return Mathf.Abs(hash);
 		}
 	}
 

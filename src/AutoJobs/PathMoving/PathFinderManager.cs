@@ -162,7 +162,7 @@ namespace JobMovement {
 	}
 
 	public class PathFinderManager : MonoBehaviour, IBaseManager {
-		[SerializeField] private static PathFinderManager hp = default;
+		[SerializeField] private static PathFinderManager instance = default;
 		public Vector3 homePosition = default;
 
 		private MovementManager moveManager;
@@ -175,8 +175,8 @@ namespace JobMovement {
 		public Material pathDrawMat = default;
 
 		public static PathFinderManager Instance {
-			get => hp;
-			private set => hp = value;
+			get => instance;
+			private set => instance = value;
 		}
 
 		//Sets singleton of manager

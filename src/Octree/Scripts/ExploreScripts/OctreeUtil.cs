@@ -30,7 +30,7 @@ namespace SpatialPartitioning
         public static NativeIntHashset limbo;
 
         // memory blocks to free
-        // Transfer outside of jobs since igocrediously expensive
+        // Transfer outside of jobs since ridiculously expensive
         public static ConcurrentQueue<DLLExploreOut> memToFree;
         
         // reference for parameter reading
@@ -120,15 +120,11 @@ namespace SpatialPartitioning
         }
         public static unsafe ToFind FindClosestUnexploredTiered(ref Vector3 point)
         {
-            var th = FindClosestUnexploredTieredExt(octreePtr, point, (void*)unexplored, (void*)limbo);
-
-            return th;
+            return FindClosestUnexploredTieredExt(octreePtr, point, (void*)unexplored, (void*)limbo);
         }
         public static unsafe ToFind FindClosestUnexplored(ref Vector3 point)
         {
-            var th = FindClosestUnexploredExt(octreePtr, point, (void*)unexplored, (void*)limbo, 20);
-
-            return th;
+            return FindClosestUnexploredExt(octreePtr, point, (void*)unexplored, (void*)limbo, 20);
         }
 
         

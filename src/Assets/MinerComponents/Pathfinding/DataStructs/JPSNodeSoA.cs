@@ -67,8 +67,6 @@ namespace Pathfinding
 		public int Add(ref Vector3 pos, ref Vector3 endPos, ref Vector3 compPos, 
 							   int prevID)
 		{
-			JPSNodeInstance prev;
-			GetNodeInstance(prevID, out prev);
 			Vector3 prevPos = positions[prevID];
 			float newG = JPSNodeUtility.SqrMag(ref prevPos, ref pos) + gScores[prevID];
 			float newF = JPSNodeUtility.SqrMag(ref pos, ref endPos) + newG;

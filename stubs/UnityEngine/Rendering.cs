@@ -289,11 +289,6 @@ namespace UnityEngine
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Engine.CursorTexture = texture;
     }
 
-    public static class QualitySettings
-    {
-        public static int GetQualityLevel() => 0;
-    }
-
     public static class Gizmos
     {
         public static Color color { get; set; }

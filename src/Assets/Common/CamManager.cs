@@ -74,7 +74,6 @@ public class CamManager : MonoBehaviour
 
     void Update()
     {
-        var quality = QualitySettings.GetQualityLevel();
         int target = offset + agentsPerFrame;
         while (offset < target)
         {
@@ -107,7 +106,7 @@ public class CamManager : MonoBehaviour
     }
     void WaitForAsync(Action action)
     {
-        void temp(AsyncGPUReadbackRequest request)
+        void onReadback(AsyncGPUReadbackRequest request)
         {
             try
             {
@@ -115,11 +114,10 @@ public class CamManager : MonoBehaviour
             }
             finally
             {
-                Action a = action;
-                a?.Invoke();
+                action?.Invoke();
             }
         };
-        var readback = AsyncGPUReadback.Request(rt, 0, TextureFormat.ARGB32, temp);
+        AsyncGPUReadback.Request(rt, 0, TextureFormat.ARGB32, onReadback);
     }
     void WaitForAsyncPerID(CamPerIDArgs args)
     {
@@ -134,7 +132,7 @@ public class CamManager : MonoBehaviour
 
         cam.rect = tempRect;
         cam.targetTexture = rt;
-        void temp(AsyncGPUReadbackRequest request)
+        void onReadback(AsyncGPUReadbackRequest request)
         {
             try
             {
@@ -142,13 +140,12 @@ public class CamManager : MonoBehaviour
             }
             finally
             {
-                Action a = args.command;
-                a?.Invoke();
+                args.command?.Invoke();
                 tempRT.Release();
                 Destroy(tempRT);
             }
         };
-        var readback = AsyncGPUReadback.Request(tempRT, 0, TextureFormat.ARGB32, temp);
+        AsyncGPUReadback.Request(tempRT, 0, TextureFormat.ARGB32, onReadback);
         
     }
 }

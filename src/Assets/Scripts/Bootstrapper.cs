@@ -12,8 +12,7 @@ public class Bootstrapper : DefaultNancyBootstrapper
     {
         get
         {
-            var ret = NancyInternalConfiguration.Default;
-            return ret;
+            return NancyInternalConfiguration.Default;
         }
     }
 

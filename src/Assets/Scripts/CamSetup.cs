@@ -26,7 +26,6 @@ public class CamSetup : MonoBehaviour
 
     void Start()
     {
-        int c = JobMovement.MovementUtility.posData.Capacity;
         int idx = CamID % data.columns;
         int idy = CamID / data.columns;
 

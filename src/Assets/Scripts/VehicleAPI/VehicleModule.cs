@@ -177,7 +177,6 @@ namespace VehicleAPI
 			Get["/Camera/id={index:int}&width={width:int}&height={height:int}", true] = async (parameters, token) =>
 			{
 				CamManager camMan = CamManager.Instance;
-				RenderTexture rt = camMan.rt;
 
 				bool running = true; ;
 
@@ -196,7 +195,6 @@ namespace VehicleAPI
 			Get["/Camera", true] = async (_, token) =>
 			{
 				CamManager camMan = CamManager.Instance;
-				RenderTexture rt = camMan.rt; ;
 
 				bool running = true; ;
 
@@ -337,12 +335,12 @@ namespace VehicleAPI
 				VehiclePositionLLA[] result = new VehiclePositionLLA[length];
 				for (int i = 0; i < length; i++)
 				{
-					GPSUtility.LatLongAltData xyz =
+					GPSUtility.LatLongAltData lla =
 						GPSUtility.XYZToLatLongAlt(posData[i], GPSUtility.Origin);
 					VehiclePositionLLA pos = new VehiclePositionLLA
 					{
 						Id = i,
-						Data = xyz
+						Data = lla
 					};
 					result[i] = pos;
 				}

@@ -41,14 +41,12 @@ public class LidarDataSO : ScriptableObject
 
     private float getDegree()
     {
-        float deg = 360.0f / numCameras;
-        return deg;
+        return 360.0f / numCameras;
     } 
 
     public float getRotation(int i)
     {
-        float r = getDegree() * i;
-        return r;
+        return getDegree() * i;
     }
 
     private void OnEnable()
@@ -95,8 +93,6 @@ public class LidarDataSO : ScriptableObject
     {
         GameObject cam = GameObject.Instantiate(camPrefab, parent);
         cam.transform.Rotate(parent.up, getRotation(i));
-        Camera ret = cam.GetComponent<Camera>();
-
-        return ret;
+        return cam.GetComponent<Camera>();
     }
 }

@@ -38,7 +38,7 @@ public class ConfigButtonController : MonoBehaviour
         if (Directory.Exists(jpath))
         {
             var newnames = Directory.GetFiles(jpath);
-            var orderedList = newnames.Cast<string>().Where(s => s.Contains(".meta") == false && s.EndsWith(".json")).OrderBy(s => s).ToList();
+            var orderedList = newnames.Where(s => s.Contains(".meta") == false && s.EndsWith(".json")).OrderBy(s => s).ToList();
             foreach (string name in orderedList) //Creates a button for each config whose name is not yet in the dictionary
             {
                 string extractedName = ExtractConfigName(name);
@@ -54,23 +54,18 @@ public class ConfigButtonController : MonoBehaviour
 
     public string ExtractConfigName(string name)
     {
-        string cleanName = "";
         int startOfConfigName = name.LastIndexOf(Path.DirectorySeparatorChar);
         int endofFileName = name.IndexOf(".json");
 
         int lengthOfFileName = endofFileName - 1 - startOfConfigName;
 
-        cleanName = name.Substring(startOfConfigName + 1, lengthOfFileName);
-
-        return cleanName;
+        return name.Substring(startOfConfigName + 1, lengthOfFileName);
     }
 
     public GameObject CreateConfigButtonGameObject(string name)
     {
         Debug.Log("Creating Config Button for " + name);
-        GameObject parentPanel = loadContentPanel;
-
-        GameObject configButton = Instantiate(configButtonPrefab, parentPanel.transform);
+        GameObject configButton = Instantiate(configButtonPrefab, loadContentPanel.transform);
         configButton.GetComponentInChildren<Text>().text = name;
         configButton.name = "btn" + name + "Config";
 
@@ -84,7 +79,7 @@ public class ConfigButtonController : MonoBehaviour
 
     public void UpdateConfigList()
     {
-        if ((object)dicConfigButtons != null)
+        if (dicConfigButtons != null)
         {
             Debug.Log("Enabled");
             GenerateConfigList(); //fill dictionary with already exists JSON files in <ProjectDir>/JSON/Configs

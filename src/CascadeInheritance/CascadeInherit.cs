@@ -31,7 +31,6 @@ namespace CascadeInheritance
                 CallAllVersions(m.BaseType, baseType, o, func);
                 // do the actual work per function
                 BindingFlags mFlags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly;
-                Object castedObject = o;
 
                 // find the function in metadata and get information
                 MethodInfo methodInfo = m.GetMethod(func, mFlags);
@@ -39,7 +38,7 @@ namespace CascadeInheritance
                 // call the function
                 if (methodInfo != null)
                 {
-                    ((Action)Activator.CreateInstance(typeof(Action), castedObject, methodInfo.MethodHandle.GetFunctionPointer()))();
+                    ((Action)Activator.CreateInstance(typeof(Action), o, methodInfo.MethodHandle.GetFunctionPointer()))();
                 }
 
             }

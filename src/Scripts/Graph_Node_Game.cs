@@ -60,7 +60,7 @@ namespace NodeGraph
         public void RemoveChild(IGraph_Node nodeToDelete)
         {
             Graph_Node_Game nodeToDeleteConversion = nodeToDelete as Graph_Node_Game;
-            var deleteOBJ = children.Cast<Graph_Node_Game>().Where((g) => g.Id == nodeToDeleteConversion.Id).FirstOrDefault();
+            var deleteOBJ = children.Where((g) => g.Id == nodeToDeleteConversion.Id).FirstOrDefault();
             if (deleteOBJ != null)
             {
                 children.Remove(deleteOBJ);

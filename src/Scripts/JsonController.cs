@@ -124,8 +124,7 @@ public class JsonController : MonoBehaviour
 
         public string CreateJsonString()
         { 
-                string outputData = GetExistingNodeData() + GetExistingConnectionsData();
-                return outputData;
+                return GetExistingNodeData() + GetExistingConnectionsData();
         }
 
         public void CreateFile(string configName, string jsonText)
@@ -168,8 +167,6 @@ public class JsonController : MonoBehaviour
                         return;
                 } 
                 string jsonOutputText = CreateJsonString();
-                string jsonText = jsonOutputText;
-                string prettifiedText = jsonOutputText;
                 string path = configStoragePath;
                 if (!Directory.Exists(path))
                 {
@@ -179,7 +176,7 @@ public class JsonController : MonoBehaviour
                 {
                         string writePath = Path.Combine(path, configName + ".json");
                         FileStream fs = File.Create(writePath);
-                        Byte[] data = new UTF8Encoding(true).GetBytes(jsonText);
+                        Byte[] data = new UTF8Encoding(true).GetBytes(jsonOutputText);
                         fs.Write(data, 0, data.Length);
                         string message = "File " + configName + " has been successfully overwritten!";
                         fs.Close();
@@ -286,7 +283,6 @@ public class JsonController : MonoBehaviour
                         FileStream fs = File.Create(currentlyLoadedConfigurationPath);
                         Byte[] data = new UTF8Encoding(true).GetBytes(fileoutput);
                         fs.Write(data, 0, data.Length);
-                        string message = "File " + currentlyLoadedConfigurationPath + " has been successfully overwritten!";
                         fs.Close();
                         globalStatusMessage.SetMessage("Config has been saved.");
 

@@ -39,8 +39,7 @@ public class ConfigInstantation : MonoBehaviour
         {
             Debug.Log(node.nodeName);
             var go = Instantiate(nodePrefab, nodeManager.transform);
-            var nodeData = new GenericNodeData();
-            nodeData = GetNodeData(node.nodeTag, node.nodeName);
+            var nodeData = GetNodeData(node.nodeTag, node.nodeName);
             go.transform.position = StringToVector3(node.nodePosition);
             StartCoroutine(go.GetComponent<NodeData>().InitNodeDataFromStruct(nodeData));
             go.name = node.nodeGameObjectName;
@@ -54,14 +53,10 @@ public class ConfigInstantation : MonoBehaviour
      */
     public Vector3 StringToVector3(string stringPos)
     {
-        var v = new Vector3();
-
         stringPos = stringPos.Substring(1, stringPos.Length - 2);
        
         string[] tempPos = stringPos.Split(',');
-        v = new Vector3(float.Parse(tempPos[0], CultureInfo.InvariantCulture), float.Parse(tempPos[1], CultureInfo.InvariantCulture), float.Parse(tempPos[2], CultureInfo.InvariantCulture));
-      
-        return v;
+        return new Vector3(float.Parse(tempPos[0], CultureInfo.InvariantCulture), float.Parse(tempPos[1], CultureInfo.InvariantCulture), float.Parse(tempPos[2], CultureInfo.InvariantCulture));
     }
 
     public GenericNodeData GetNodeData(string tag, string objName)

@@ -136,8 +136,7 @@ public class Controller : MonoBehaviour {
             {
                 if (obj.GetComponent<Node_Link>())
                 {
-                    var go = obj;
-                    this.gameObject.GetComponent<MaterialChange>().HighlightLink(go, false);
+                    this.gameObject.GetComponent<MaterialChange>().HighlightLink(obj, false);
                 }
                 else if (obj.GetComponent<NodeData>())
                 {
@@ -294,7 +293,6 @@ public class Controller : MonoBehaviour {
         {
             Vector3 mousePos = Input.mousePosition;
             mousePos.z = 0;
-            Vector3 worldPos = Camera.main.ScreenToWorldPoint(mousePos);
             nodeCreatePanel.transform.position = new Vector3(nodePanelXOffset, nodePanelYOffset, 0) + mousePos;
             nodeCreatePanel.SetActive(true);
 
@@ -346,8 +344,7 @@ public class Controller : MonoBehaviour {
 
                                 foreach (GameObject obj in selectedGameObjects)
                                 {
-                                    var go = obj;
-                                    this.gameObject.GetComponent<MaterialChange>().HighlightLink(go, false);
+                                    this.gameObject.GetComponent<MaterialChange>().HighlightLink(obj, false);
                                     currentlySelectedGo = null;
                                 }
                                 selectedGameObjects.Clear();

@@ -29,9 +29,9 @@ public class CreateIndenturedList : MonoBehaviour
 
     public void CreateList()
     {
-        GameObject compBtn = CreateListNode("Composite", contentPanel);
+        CreateListNode("Composite", contentPanel);
         CreateChildrenListNodes("Composite");
-        GameObject eventBtn = CreateListNode("Events", contentPanel);
+        CreateListNode("Events", contentPanel);
         CreateChildrenListNodes("Events");
         CreateListNode("Tactics", contentPanel);
         CreateChildrenListNodes("Tactics");

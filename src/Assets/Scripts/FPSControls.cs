@@ -214,10 +214,9 @@ public class FPSControls : MonoBehaviour
     {
         Vector2 inverts = controlSettings.GetInversion();
 
-        var fwd = xform.forward
+        return xform.forward
         + (delX * xform.right * inverts.x)
         + (delY * xform.up * inverts.y);
-        return fwd;
     }
     void FPRotation(float mod = 1)
     {

@@ -33,7 +33,7 @@ public class MaterialChange : MonoBehaviour
         }
 
         //highlight mesh (first 3)
-        Material[] temp = new Material[3];
+        Material[] temp;
         
 
         if (highlight)

@@ -205,8 +205,7 @@ public class ListNodeFunctions : MonoBehaviour, IPointerEnterHandler, IPointerEx
 			sceneController.overNodePanel = false;
 
 			//reset the cursor
-			var cursorMode = CursorMode.Auto;
-			Cursor.SetCursor(null, Vector2.zero, cursorMode);
+			Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
 			metaDataPnl.SetActive(false);
 		}
 		else

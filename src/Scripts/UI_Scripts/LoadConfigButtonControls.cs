@@ -23,7 +23,6 @@ public class LoadConfigButtonControls : MonoBehaviour
     {
         string configName = this.GetComponentInChildren<Text>().text;
         configController.SetConfigToLoad(configName);
-        string parent = transform.parent.name;
     }
 
     public void ToggleSelectedColor(bool selected)

@@ -75,12 +75,12 @@ namespace NodeGraph {
             // Update the end position of any links we connect
             foreach (Node_Link l in links) {
                 // Get the Selectors for this link
-                NodeSelector th = l.startSelector;
-                NodeSelector th2 = l.endSelector;
+                NodeSelector start = l.startSelector;
+                NodeSelector end = l.endSelector;
                 // Get those selectors World Positions in screenspace
-                Vector3 v = cam.WorldToScreenPoint(th.transform.position);
-                Vector3 v2 = cam.WorldToScreenPoint(th2.transform.position);
-                l.MoveUpdate(th.bezierNormal, th2.bezierNormal, v, v2);
+                Vector3 v = cam.WorldToScreenPoint(start.transform.position);
+                Vector3 v2 = cam.WorldToScreenPoint(end.transform.position);
+                l.MoveUpdate(start.bezierNormal, end.bezierNormal, v, v2);
             }
         }
 

@@ -150,7 +150,7 @@ namespace NodeGraph
 
         protected void RemoveLinkBasedOnNode(Graph_Node_Game nodeToRemove)
         {
-            var enumerable = from pair in ((System.Collections.IEnumerable)nodeLinkRef).Cast<KeyValuePair<Graph_Node_Game, HashSet<Node_Link>>>()
+            var enumerable = from pair in nodeLinkRef
                              where pair.Key == nodeToRemove
                              select pair;
 
@@ -283,7 +283,6 @@ namespace NodeGraph
             Debug.Log("Links: " + links.Count);
             foreach (KeyValuePair<LinkHash, Node_Link> link in links)
             {
-                LinkHash key = link.Key;
                 Node_Link linkG = link.Value;
 
                 if (linkG.startNode.Parent == null)

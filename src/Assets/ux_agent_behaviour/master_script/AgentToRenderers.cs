@@ -50,9 +50,7 @@ public class AgentToRenderers : MonoBehaviour
 
         Array.Sort(entities, delegate (JPSComponent x, JPSComponent y) {
             // returns comparison of x and y 
-            int a = x.CompID;
-            int b = a.CompareTo(y.CompID);
-            return b;
+            return x.CompID.CompareTo(y.CompID);
         });
     }
 

@@ -93,8 +93,7 @@ namespace NodeGraph
 
         protected float timeForLerp(float startTime, float endTime)
         {
-            float timer = (Time.time - startTime) / (endTime - startTime);
-            return timer;
+            return (Time.time - startTime) / (endTime - startTime);
         }
 
         protected virtual void Update()

@@ -38,8 +38,6 @@ public class MultiSelectActions : MonoBehaviour
 
     Vector3 CalculateCenterPointOfSelectedNodes()
     {
-        Vector3 centerPoint = new Vector3(0f, 0f, 0f);
-
         float xMin = FindMinXPos();
         float xMax = FindMaxXPos();
         float yMin = FindMinYPos();
@@ -47,8 +45,7 @@ public class MultiSelectActions : MonoBehaviour
         float currentZ = moveGizmo.transform.position.z;
         float newX = (xMin + xMax) / 2;
         float newY = (yMin + yMax) / 2;
-        centerPoint = new Vector3(newX,newY,currentZ);
-        return centerPoint;
+        return new Vector3(newX,newY,currentZ);
     }
     public float FindMaxXPos()
     {
@@ -58,14 +55,14 @@ public class MultiSelectActions : MonoBehaviour
         {
             if (childTransform.gameObject.GetComponent<NodeData>() != null)
             {
-                float childYPos = childTransform.gameObject.transform.Find("ParentSelector").gameObject.GetComponent<BoxCollider>().bounds.max.x;
+                float childXPos = childTransform.gameObject.transform.Find("ParentSelector").gameObject.GetComponent<BoxCollider>().bounds.max.x;
                 if (instanceNum == 0)
                 {
-                    temp = childYPos;
+                    temp = childXPos;
                 }
-                if (childYPos > temp)
+                if (childXPos > temp)
                 {
-                    temp = childYPos;
+                    temp = childXPos;
                 }
                 instanceNum++;
             }
@@ -81,14 +78,14 @@ public class MultiSelectActions : MonoBehaviour
         {
             if (childTransform.gameObject.GetComponent<NodeData>() != null)
             {
-                float childYPos = childTransform.gameObject.transform.Find("ParentSelector").gameObject.GetComponent<BoxCollider>().bounds.min.x;
+                float childXPos = childTransform.gameObject.transform.Find("ParentSelector").gameObject.GetComponent<BoxCollider>().bounds.min.x;
                 if (instanceNum == 0)
                 {
-                    temp = childYPos;
+                    temp = childXPos;
                 }
-                if (childYPos < temp)
+                if (childXPos < temp)
                 {
-                    temp = childYPos;
+                    temp = childXPos;
                 }
                 instanceNum++;
             }

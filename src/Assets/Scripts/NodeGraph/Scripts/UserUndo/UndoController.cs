@@ -192,9 +192,7 @@ public class UndoController : MonoBehaviour
         //Assign materials and information
 
         ThreeDNode.transform.position = gameObject.GetComponent<ConfigInstantation>().StringToVector3(obj.nodePosition);
-        Assets.Scripts.NodeGraph.Scripts.NodeStructs.GenericNodeData genData;
-        genData = new Assets.Scripts.NodeGraph.Scripts.NodeStructs.GenericNodeData();
-        genData = gameObject.GetComponent<ConfigInstantation>().GetNodeData(obj.nodeTag, obj.nodeName);
+        GenericNodeData genData = gameObject.GetComponent<ConfigInstantation>().GetNodeData(obj.nodeTag, obj.nodeName);
         StartCoroutine(ThreeDNode.GetComponent<NodeData>().InitNodeDataFromStruct(genData));
         //Ensure that the go name is the same 
         ThreeDNode.name = obj.nodeGameObjectName;

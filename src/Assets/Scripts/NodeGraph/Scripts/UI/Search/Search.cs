@@ -149,9 +149,9 @@ public class Search : MonoBehaviour
         GameObject content = GameObject.Find("pnlContent");
         float contentBottom = viewPort.rect.min.y;
         float contentTop = viewPort.rect.max.y;
-        Vector3[] nodeWorldCorners = new Vector3[4];
         Vector3[] viewWorldCorners = new Vector3[4];
-        bool isInView = CheckNodePosition(listNode,viewPort, out nodeWorldCorners, out viewWorldCorners);
+        Vector3[] nodeWorldCorners = new Vector3[4];
+        bool isInView = CheckNodePosition(listNode,viewPort, out viewWorldCorners, out nodeWorldCorners);
         Vector3 contentPosition = content.transform.localPosition;
 
         if (isInView)
@@ -161,7 +161,7 @@ public class Search : MonoBehaviour
         }
 
         //Means node is too high on screen. Move content down till it is in view
-        else if ( viewWorldCorners[1].y > nodeWorldCorners[1].y)
+        else if ( nodeWorldCorners[1].y > viewWorldCorners[1].y)
         {
             isInView = false;
             while (!isInView)
@@ -171,12 +171,12 @@ public class Search : MonoBehaviour
                 content.transform.localPosition = newPos;
                 contentPosition = content.transform.localPosition;
                 yield return new WaitForEndOfFrame();
-                isInView = CheckNodePosition(listNode, viewPort, out nodeWorldCorners, out viewWorldCorners);
+                isInView = CheckNodePosition(listNode, viewPort, out viewWorldCorners, out nodeWorldCorners);
             }
         }
 
         //Means node is too low on screen. Move content up till it is in View
-        else if (viewWorldCorners[1].y < nodeWorldCorners[1].y)
+        else if (nodeWorldCorners[1].y < viewWorldCorners[1].y)
         {
             isInView = false;
             while (!isInView)
@@ -186,7 +186,7 @@ public class Search : MonoBehaviour
                 content.transform.localPosition = newPos;
                 contentPosition = content.transform.localPosition;
                 yield return new WaitForEndOfFrame();
-                isInView = CheckNodePosition(listNode, viewPort, out nodeWorldCorners, out viewWorldCorners);
+                isInView = CheckNodePosition(listNode, viewPort, out viewWorldCorners, out nodeWorldCorners);
             }
         }
     }

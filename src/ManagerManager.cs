@@ -15,8 +15,6 @@ public class ManagerManager : MonoBehaviour
         managers = FindObjectsOfType<MonoBehaviour>().OfType<IBaseManager>().Where(x => ((MonoBehaviour)x).enabled == true).ToArray();
         eof = new WaitForEndOfFrame();
         Array.Sort(managers, (x, y) => x.Priority.CompareTo(y.Priority));
-        int count = managers.Length;
-        var msg = string.Format("Manager Count {0}", count);
         StartCoroutine(GCDelayedClear());
     }
 

@@ -72,8 +72,7 @@ namespace JobMovement
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool GetisMoving(int i)
         {
-            WaitData wd = waitData[i];
-            return wd.Moving;
+            return waitData[i].Moving;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -87,8 +86,7 @@ namespace JobMovement
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool GetisWaiting(int i)
         {
-            WaitData wd = waitData[i];
-            return wd.Waiting;
+            return waitData[i].Waiting;
         }
 
         //Not inline

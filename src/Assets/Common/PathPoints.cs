@@ -27,8 +27,7 @@ public class PathPoints : MonoBehaviour
     }
     static public Vector3 GetPoint()
     {
-        Vector3 point = pathPoints[Random.Range(0, pathPoints.Length)];
-        return point;
+        return pathPoints[Random.Range(0, pathPoints.Length)];
     }
 
     void OnDrawGizmos()

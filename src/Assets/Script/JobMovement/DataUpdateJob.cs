@@ -42,14 +42,13 @@ namespace JobMovement
             posData[i] = pos;
             
             
-            var by = vel.normalized;
-            by.y = -.25f;
-            var sqrDist = by.sqrMagnitude;
-            if (sqrDist < .75f)
-                by = Vector3.forward;
+            var lookDirection = vel.normalized;
+            lookDirection.y = -.25f;
+            if (lookDirection.sqrMagnitude < .75f)
+                lookDirection = Vector3.forward;
 
 
-            rotData[i] = Quaternion.LookRotation(by);
+            rotData[i] = Quaternion.LookRotation(lookDirection);
         }
     }
 

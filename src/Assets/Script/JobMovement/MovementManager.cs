@@ -40,9 +40,7 @@ namespace JobMovement
             components = FindObjectsOfType<BaseMovement>();
             Array.Sort(components, (x, y) =>
             {
-                int xID = x.movementID;
-                int yID = y.movementID;
-                return xID.CompareTo(yID);
+                return x.movementID.CompareTo(y.movementID);
             });
 
             MovementUtility.Init(components);

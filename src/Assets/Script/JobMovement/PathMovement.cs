@@ -81,7 +81,7 @@ namespace JobMovement
                 UpdateRenderPath();
         }
 
-        public JobHandle FirstJobCycle(JobHandle dependancy)
+        public JobHandle FirstJobCycle(JobHandle dependency)
         {
             PathIterJobSingle pathIterJobSingle = new PathIterJobSingle()
             {
@@ -91,10 +91,10 @@ namespace JobMovement
                 waitDataArr = MovementUtility.waitData, iterators = MovementUtility.iterators,
                 posData = MovementUtility.posData
             };
-            return pathIterJobSingle.Schedule(dependancy);
+            return pathIterJobSingle.Schedule(dependency);
         }
 
-        public JobHandle SecondJobCycle(JobHandle dependancy)
+        public JobHandle SecondJobCycle(JobHandle dependency)
         {
             PathMovementJobSingle pathMovementJobSingle = new PathMovementJobSingle()
             {
@@ -106,7 +106,7 @@ namespace JobMovement
                 posData = MovementUtility.posData,
                 iterators = MovementUtility.iterators
             };
-            return pathMovementJobSingle.Schedule(dependancy);
+            return pathMovementJobSingle.Schedule(dependency);
         }
 
 

@@ -96,7 +96,7 @@ public class SteeringComponent : MonoBehaviour
 
         var checkNeighborJob = new CheckNeighborJob
         {
-            neightborMask = NeighborUtility.NeighborMask,
+            neighborMask = NeighborUtility.NeighborMask,
             posArr = JobMovement.MovementUtility.posData,
             closestNeighborPos = closestNeighborPos,
             hitNeighbor = hitNeighbor,
@@ -271,7 +271,7 @@ struct CheckNeighborJob : IJob
  * Finds the closest neighbor within the threshold and marks whether one was hit.
  */
     [ReadOnly]
-    public FlexibleNativeTypes.NativeList<FlexibleNativeTypes.NativeBitArray> neightborMask;
+    public FlexibleNativeTypes.NativeList<FlexibleNativeTypes.NativeBitArray> neighborMask;
     [ReadOnly]
     public FlexibleNativeTypes.NativeList<Vector3> posArr;
     [WriteOnly]
@@ -286,9 +286,9 @@ struct CheckNeighborJob : IJob
         var minSqrDist = threshold * threshold;
         var startPos = posArr[id];
 
-        for (var i = 0; i < neightborMask[id].Length; i++)
+        for (var i = 0; i < neighborMask[id].Length; i++)
         {
-            if (!neightborMask[id][i] || i == id) continue;
+            if (!neighborMask[id][i] || i == id) continue;
 
             var dist = (posArr[i] - startPos).sqrMagnitude;
             if (dist >= minSqrDist) continue;

@@ -23,8 +23,7 @@ public class TaskManager : MonoBehaviour, IBaseManager
         TaskComponent[] comps = FindObjectsOfType<TaskComponent>();
         Array.Sort(comps, (x, y) =>
         {
-            int xid = x.TaskComponentID;
-            return xid.CompareTo(y.TaskComponentID);
+            return x.TaskComponentID.CompareTo(y.TaskComponentID);
         });
 
         TaskUtility.InitAgents(comps);

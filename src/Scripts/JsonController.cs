@@ -59,13 +59,13 @@ public class JsonController : MonoBehaviour
                 if (File.Exists(nodesDataPath = Application.dataPath + "/JSON/Nodes.json")) // If file exists, extract data
                 {
                         Debug.Log("Nodes Data exists.");
-                        ExtratNodeData(nodesDataPath);
+                        ExtractNodeData(nodesDataPath);
                 }
                 CheckForStoragePath();
         }
         #endregion
         #region JSON Saving / Loading
-        public void ExtratNodeData(string path)
+        public void ExtractNodeData(string path)
         {
                 string json = File.ReadAllText(path);
                 comps = JsonUtility.FromJson<NodeStructs.Composites>(json);

@@ -65,7 +65,7 @@ public class Controller : MonoBehaviour {
      * and if the list is not fully fitted within the view area.
      * changes back to default if within bounds.
      */
-    public void ChangeCursur(bool status)
+    public void ChangeCursor(bool status)
     {
         if (GameObject.Find("Viewport") == null || GameObject.Find("pnlContent") == null)
         {
@@ -166,7 +166,7 @@ public class Controller : MonoBehaviour {
         foreach(GameObject node in created3dNodes)
         {
             nodeMaster.RemoveLinksToNode(node.GetComponent<Graph_Node_Game>());
-            PrepairNodeForDeletion(node);
+            PrepareNodeForDeletion(node);
             Destroy(node);
         }
 
@@ -255,7 +255,7 @@ public class Controller : MonoBehaviour {
 
             if (trackUndo)
             {
-                PrepairNodeForDeletion(go);
+                PrepareNodeForDeletion(go);
             }
 
             //remove the node from collections and delete object
@@ -275,7 +275,7 @@ public class Controller : MonoBehaviour {
 
             if (trackUndo)
             {
-                PrepairLinkForDeletion(go);
+                PrepareLinkForDeletion(go);
             }
 
             Destroy(go);
@@ -377,13 +377,13 @@ public class Controller : MonoBehaviour {
             }
         }
 
-        ChangeCursur(overIndenturedList);
+        ChangeCursor(overIndenturedList);
 
         Vector3 pos = Input.mousePosition;
         metaDataPanel.transform.position = pos + new Vector3(250, 0, 0);
     }
 
-    public void PrepairLinkForDeletion(GameObject go)
+    public void PrepareLinkForDeletion(GameObject go)
     {
         var name1 = go.GetComponent<Node_Link>().startNode.gameObject.name;
         var name2 = go.GetComponent<Node_Link>().endNode.gameObject.name;
@@ -408,7 +408,7 @@ public class Controller : MonoBehaviour {
         }
     }
 
-    public void PrepairNodeForDeletion(GameObject go)
+    public void PrepareNodeForDeletion(GameObject go)
     {
         var node = go.GetComponent<NodeData>();
         var name = node.localNodeData.nodeName;

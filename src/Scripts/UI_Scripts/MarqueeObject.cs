@@ -48,7 +48,7 @@ namespace NodeGraph
 			{
 				return;
 			}
-			nb.DeHiglight();
+			nb.DeHighlight();
 			masterInstance.RemoveFromMouseObjects(nb);
 		}
 	}

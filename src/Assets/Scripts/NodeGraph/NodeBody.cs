@@ -39,8 +39,8 @@ namespace NodeGraph {
             }
         }
 
-        public override void DeHiglight() {
-            base.DeHiglight();
+        public override void DeHighlight() {
+            base.DeHighlight();
             GetLinks(); // Retrieve all of the links this node controls
             foreach (Node_Link l in links) {
                 l.SpecialDeHighlight();

@@ -174,7 +174,7 @@ namespace NodeGraph
 
                             item.Value.ElementAt(i).startNode.RemoveChild(item.Value.ElementAt(i).endNode);
                             item.Value.ElementAt(i).endNode.Parent = null;
-                            FindObjectOfType<Controller>().PrepairLinkForDeletion(item.Value.ElementAt(i).gameObject);
+                            FindObjectOfType<Controller>().PrepareLinkForDeletion(item.Value.ElementAt(i).gameObject);
                             Destroy(item.Value.ElementAt(i).gameObject);
                         }
                         

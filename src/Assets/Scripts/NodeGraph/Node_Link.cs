@@ -165,7 +165,7 @@ namespace NodeGraph {
 
 			isOScale = false;
 			
-			base.DeHiglight();
+			base.DeHighlight();
 		}
 
 		// Lerps the line width and collider radii over scaleTime

@@ -115,7 +115,7 @@ namespace NodeGraph
             StartCoroutine(lerpScaleOverTime(true));
         }
 
-        public virtual void DeHiglight()
+        public virtual void DeHighlight()
         {
             StartCoroutine(lerpScaleOverTime(false));
         }
@@ -231,7 +231,7 @@ namespace NodeGraph
             }
             else
             {
-                DeHiglight();
+                DeHighlight();
             }
         }
 

@@ -131,7 +131,7 @@ namespace NodeGraph
 
             foreach (var i in mouseObjects)
             {
-                i.DeHiglight();
+                i.DeHighlight();
             }
             mouseObjects.Clear();
         }

@@ -62,12 +62,12 @@ public class UndoController : MonoBehaviour
             UndoObject uObject = PopFromUndoList();
             if (uObject != null)
             {
-                HandelUndoActions(uObject);
+                HandleUndoActions(uObject);
             }
         }
     }
 
-    public void HandelUndoActions(UndoObject undoObject)
+    public void HandleUndoActions(UndoObject undoObject)
     {
         switch (undoObject.eventType)
         {
